@@ -1,0 +1,11 @@
+namespace SOLRATRA.PM.Core
+{
+    public delegate void ValueUpdatedEventHandler();
+
+    public enum PowerPlanType
+    {
+        PowerSaver,
+        Performance,
+        Balanced
+    }
+}

@@ -1,0 +1,8 @@
+namespace SOLRATRA.PM.Domain.Interfaces {
+  public interface ILog {
+    /// <summary>
+    /// A single sink for text messages.
+    /// </summary>
+    void write(string msg);
+  }
+}
