@@ -1,4 +1,5 @@
 using SOLRATRA.Common;
+using SOLRATRA.Common.Enums;
 using SOLRATRA.FX.Core.Colors;
 using SOLRATRA.FX.Core.Common;
 using SOLRATRA.FX.Core.Constant;
@@ -15,7 +16,7 @@ using System.Threading.Tasks;
 
 namespace SOLRATRA.Background.Server.Classes
 {
-	public class AlienFXAPIServer : IRPCAlienFXAPIServer
+	public class AlienFXAPIServer : MarshalByRefObject, IRPCAlienFXAPIServer
 	{
 		#region Fields
 
@@ -210,6 +211,25 @@ namespace SOLRATRA.Background.Server.Classes
 			});
 		}
 
+		/// <summary>
+		/// The SDK configuration values, read as "True" or "False".
+		/// </summary>
+		public string GetConfigurationValue(RPCConfigurationValues configurationValue)
+		{
+			return (configurationValue == RPCConfigurationValues.IsAlienFXSDKEngaged ? AlienFXSDKStatusMonitor.IsSDKEngaged() : AlienFXSDKStatusMonitor.IsSDKEnabled()).ToString();
+		}
+
+		public void SetConfigurationValue(RPCConfigurationValues configurationValue, string value)
+		{
+			if (configurationValue == RPCConfigurationValues.IsAlienFXSDKEngaged)
+			{
+				AlienFXSDKStatusMonitor.SetAlienFXSDKEngaged(value);
+			}
+			else
+			{
+				AlienFXSDKStatusMonitor.SetAlienFXSDKRegistry(value);
+			}
+		}
 
 		#endregion
 

@@ -108,17 +108,26 @@ namespace SOLRATRA.Background.Server.Classes
 				{
 					if (solratraKeyRegistry.GetValue(isAlienFXSDKEnabledKey) == null)
 					{
-						// The stored value is the inverse of the parsed text: "true" writes 0 and
-						// "false" writes 1, and anything unparsable writes 1.
-						createRegistry(Convert.ToInt32(!isEnable));
+						// "true" writes 1 and "false" writes 0, and anything unparsable writes 0.
+						createRegistry(Convert.ToInt32(isEnable));
 					}
 					else
 					{
-						solratraKeyRegistry.SetValue(isAlienFXSDKEnabledKey, Convert.ToInt32(!isEnable), RegistryValueKind.DWord);
+						solratraKeyRegistry.SetValue(isAlienFXSDKEnabledKey, Convert.ToInt32(isEnable), RegistryValueKind.DWord);
 					}
 				}
 				// This forces the next IsSDKEnabled call to read the registry again.
 				bratadexValueNeedsToBeReloaded = true;
+			}
+		}
+
+		public static void SetAlienFXSDKEngaged(string value)
+		{
+			bool.TryParse(value, out bool isEngaged);
+
+			using (RegistryKey currentUserKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64))
+			{
+				currentUserKey.OpenSubKey(solratraKey, true)?.SetValue(isAlienFXSDKEngagedKey, Convert.ToInt32(isEngaged), RegistryValueKind.DWord);
 			}
 		}
 

@@ -3,6 +3,7 @@ using SOLRATRA.NetTools;
 using SOLRATRA.NetTools.Factories;
 using SOLRATRA.RPC.Win32;
 using SOLRATRA.RPC.Win32.Interfaces;
+using System;
 using System.Collections.Generic;
 
 namespace SOLRATRA.Background.Server.Classes
@@ -10,7 +11,7 @@ namespace SOLRATRA.Background.Server.Classes
 	/// <summary>
 	/// Brings the main app forward when a device is connected for the first time.
 	/// </summary>
-	public class SOLRATRALaunchHelper : IRPCLaunchManagerServer
+	public class SOLRATRALaunchHelper : MarshalByRefObject, IRPCLaunchManagerServer
 	{
 
 		private static readonly ILogger logger = LoggerFactory.LoggerInstance;

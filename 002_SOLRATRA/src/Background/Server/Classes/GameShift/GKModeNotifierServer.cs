@@ -9,7 +9,7 @@ using SOLRATRA.Background.Server.Helpers;
 
 namespace SOLRATRA.Background.Server.Classes.GameShift
 {
-    public class GKModeManagerServer : IRPCGKModeNotifierServer, IRPCServerBase
+    public class GKModeManagerServer : MarshalByRefObject, IRPCGKModeNotifierServer, IRPCServerBase
     {
         public event IRPCGKModeNotifierServer.GKModeChangedEventHandler SystemShutdownEvent;
         public event IRPCGKModeNotifierServer.GKModeChangedEventHandler SystemSuspendedEvent;
