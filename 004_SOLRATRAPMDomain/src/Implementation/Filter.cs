@@ -122,7 +122,7 @@ namespace SOLRATRA.PM.Domain.Implementation
 		}
 		public bool isVisible(Guid id)
 		{
-			return !this.HiddenSettings.ContainsKey(id);
+			return !this.HiddenSettings.Contains(id);
 		}
 		#endregion
 	}

@@ -1,0 +1,18 @@
+namespace SOLRATRA.PM.Domain.Interfaces {
+  public interface IWmiAPI {
+    /// <summary>
+    /// True when the query finds at least one instance under the WMI root.
+    /// </summary>
+    bool HasInstances(string query, string wmiRoot);
+
+    /// <summary>
+    /// Null when the display exposes no brightness methods.
+    /// </summary>
+    IWmiMonitorBrightness getInstanceOfMonitorBrightness();
+  }
+
+  public interface IWmiMonitorBrightness {
+    void setBrightness(int level);
+    void restoreBrightness();
+  }
+}
