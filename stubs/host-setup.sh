@@ -1,6 +1,6 @@
 #!/bin/sh
-# Stand-in for the registry values Windows itself holds: the battery-meter flyout's preferred plan
-# per personality (each personality's own default scheme), written through Mono's registry.
+# Stand-in for the registry values Windows itself holds (the battery-meter flyout's preferred plans).
+# Writes each personality's preferred plan (its own default scheme) through Mono's registry.
 # Run as root (it writes the machine's registry) before the programs and the tests.
 set -e
 csharp -e '

@@ -1,5 +1,6 @@
-// Stand-in for the WMI service: a small in-memory repository with one monitor's brightness and a
-// few hardware classes, answering SELECT queries, path bindings and method calls.
+// Stand-in for the WMI service: a small in-memory repository behind the System.Management types.
+// It holds one monitor's brightness and a few hardware classes, and answers SELECT queries, path
+// bindings and method calls.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;

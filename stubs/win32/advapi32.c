@@ -1,5 +1,6 @@
-/* Stand-in for advapi32's service control handler calls: registers a service's handler under a
-   handle and records the status the service reports. The service manager's controls are the OS's. */
+/* Stand-in for advapi32's service control handler calls (Windows service control manager). */
+/* Registers a service's handler under a handle and records the status the service reports; the
+   service manager's controls are the OS's. */
 #include <stdint.h>
 #include <string.h>
 

@@ -1,6 +1,6 @@
-/* Stand-in for the Windows power API (powrprof.dll): an in-memory power-scheme store seeded with
-   the three default schemes and the few Windows settings the code names; power status and
-   platform role come from Linux's power-supply and sleep-state files. */
+/* Stand-in for the Windows power API (powrprof.dll): an in-memory power-scheme store. */
+/* Seeded with the three default schemes and the few Windows settings the code names; power status
+   and platform role come from Linux's power-supply and sleep-state files. */
 #include <ctype.h>
 #include <dirent.h>
 #include <stdint.h>

@@ -1,5 +1,6 @@
-/* Stand-in for User32's power-setting notification registration: keeps each registration
-   (recipient, setting, flags) and hands back its handle. The broadcasts themselves are the OS's. */
+/* Stand-in for User32's power-setting notification registration (Windows user interface API). */
+/* Keeps each registration (recipient, setting, flags) and hands back its handle; the broadcasts
+   themselves are the OS's. */
 #include <stdint.h>
 #include <string.h>
 

@@ -4,11 +4,6 @@ namespace SOLRATRA.PM.Domain.Interfaces {
     /// True when the query finds at least one instance under the WMI root.
     /// </summary>
     bool HasInstances(string query, string wmiRoot);
-
-    /// <summary>
-    /// Null when the display exposes no brightness methods.
-    /// </summary>
-    IWmiMonitorBrightness getInstanceOfMonitorBrightness();
   }
 
   public interface IWmiMonitorBrightness {
