@@ -122,7 +122,7 @@ namespace SOLRATRA.FX.DeviceDiscovery.Win32.Classes
                 if (devicesAvailableAtLaunch)
                     continue;
 
-                if (deviceRepoList[device].Devices.Any(t => t.IsConnected) && !intializedDevices.Any(t => t == device))
+                if (deviceRepoList[device].Devices.Any(t => t.IsConnected) && !intializedDevices.Any(t => string.Equals(t, device, StringComparison.OrdinalIgnoreCase)))
                 {
                     isAppLaunchRequired = true;
                     readerIfc.IntializeDevice(device);

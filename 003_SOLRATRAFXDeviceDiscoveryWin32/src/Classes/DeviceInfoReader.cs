@@ -32,8 +32,9 @@ namespace SOLRATRA.FX.DeviceDiscovery.Win32.Classes
 
         public List<IAFXDeviceInfo> Find()
         {
-            if (rootRegistryKey == null)
-                openRootRegistryKey();
+            // Reopened on every call: under Mono, closing another key of this path (as the
+            // device colour lookup does) leaves a key kept open unusable.
+            openRootRegistryKey();
 
             var deviceList = new List<IAFXDeviceInfo>();
             var regEntries = getRegistryEntries();
