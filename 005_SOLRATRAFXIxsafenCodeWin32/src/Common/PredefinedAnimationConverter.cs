@@ -15,7 +15,7 @@ namespace SOLRATRA.FX.Ixsafen.Code.Win32.Common
     /// </summary>
     public static class PredefinedAnimationConverter
     {
-        public static RPC.PredefinedAnimation FromAPItoRPC(API.IPredefinedAnimationAPI originalPredAnimation, SOLRATRA.FX.Core.Metadata.Win32.Classes.AnimationCapabilitiesInfo capsInfo)
+        public static RPC.PredefinedAnimation FromAPItoRPC(IPredefinedAnimationAPI originalPredAnimation, SOLRATRA.FX.Core.Metadata.Win32.Classes.AnimationCapabilitiesInfo capsInfo)
         {
             // Capability enums are cast straight from metadata numbers, so both sides must use the
             // same numeric values.
@@ -39,9 +39,9 @@ namespace SOLRATRA.FX.Ixsafen.Code.Win32.Common
         /// Capabilities are not carried back to the API shape; only the animation's own settings
         /// are.
         /// </summary>
-        public static API.IPredefinedAnimationAPI FromRPCtoAPI(RPC.PredefinedAnimation originalPredAnimation)
+        public static IPredefinedAnimationAPI FromRPCtoAPI(RPC.PredefinedAnimation originalPredAnimation)
         {
-            API.IPredefinedAnimationAPI newPredAnimation = new PredefinedAnimationAPI()
+            IPredefinedAnimationAPI newPredAnimation = new PredefinedAnimationAPI()
             {
                 ID = originalPredAnimation.ID,
                 Name = originalPredAnimation.Name,
