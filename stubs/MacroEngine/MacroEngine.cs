@@ -28,7 +28,7 @@ namespace SOLRATRA.Macro.Engine.Classes
 
     /// <summary>
     /// Delivers keyboard input and HID reports. Input lines, in the file or FIFO named by
-    /// <see cref="InputVariable"/> (read from its start, then followed as lines are added):
+    /// SOLRATRA_MACRO_INPUT (read from its start, then followed as lines are added):
     /// "key makeCode flags vKey [message [extraInformation]]" raises KeyboardRawInputEvent and
     /// "hid vid pid byte..." hands the report to the processor of that device. Numbers are
     /// decimal or 0x-prefixed hex; blank lines and lines starting with # are skipped.
@@ -37,7 +37,7 @@ namespace SOLRATRA.Macro.Engine.Classes
     {
         #region Fields
 
-        public const string InputVariable = "SOLRATRA_MACRO_INPUT";
+        private const string inputVariable = "SOLRATRA_MACRO_INPUT";
 
         private static readonly ILogger logger = LoggerFactory.LoggerInstance;
         private static readonly object sync = new object();
@@ -52,7 +52,7 @@ namespace SOLRATRA.Macro.Engine.Classes
 
         /// <summary>
         /// Starts the engine once; later calls only report that it runs. False when the input
-        /// file that <see cref="InputVariable"/> names does not exist.
+        /// file that SOLRATRA_MACRO_INPUT names does not exist.
         /// </summary>
         public static bool Initialize()
         {
@@ -60,7 +60,7 @@ namespace SOLRATRA.Macro.Engine.Classes
             {
                 if (running)
                     return true;
-                var path = Environment.GetEnvironmentVariable(InputVariable);
+                var path = Environment.GetEnvironmentVariable(inputVariable);
                 if (!string.IsNullOrEmpty(path))
                 {
                     if (!File.Exists(path))

@@ -14,12 +14,11 @@ namespace SOLRATRA.Macro.Engine.Classes
         private static readonly ILogger logger = LoggerFactory.LoggerInstance;
         private readonly GetKeyActionCallback keyboardCallback;
         private readonly GetKeyActionCallbackHid hidCallback;
-
-        public UIntPtr DeviceHandle { get; }
+        private readonly UIntPtr deviceHandle;
 
         internal MacroProcessor(UIntPtr deviceHandle, GetKeyActionCallback keyboardCallback, GetKeyActionCallbackHid hidCallback)
         {
-            DeviceHandle = deviceHandle;
+            this.deviceHandle = deviceHandle;
             this.keyboardCallback = keyboardCallback;
             this.hidCallback = hidCallback;
         }
@@ -45,7 +44,7 @@ namespace SOLRATRA.Macro.Engine.Classes
             if (action == null)
                 return;
             var name = (action as FX.Core.Macro.Macro)?.Name;
-            logger?.WriteLine($"MacroProcessor 0x{DeviceHandle.ToUInt64():X8}: key {makeCode} {((flags & 0x0001) != 0 ? "up" : "down")} plays {action.ActionType} {name}");
+            logger?.WriteLine($"MacroProcessor 0x{deviceHandle.ToUInt64():X8}: key {makeCode} {((flags & 0x0001) != 0 ? "up" : "down")} plays {action.ActionType} {name}");
         }
     }
 }

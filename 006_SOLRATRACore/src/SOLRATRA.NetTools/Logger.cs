@@ -9,15 +9,11 @@ namespace SOLRATRA.NetTools
     public class Logger : ILogger
     {
         private readonly object sync = new object();
-
-        /// <summary>
-        /// Full path of the log file.
-        /// </summary>
-        public string FilePath { get; }
+        private readonly string filePath;
 
         public Logger(string fileName)
         {
-            FilePath = Path.Combine(Path.GetTempPath(), fileName);
+            filePath = Path.Combine(Path.GetTempPath(), fileName);
         }
 
         public void WriteLine(string message)
@@ -38,7 +34,7 @@ namespace SOLRATRA.NetTools
             {
                 try
                 {
-                    File.AppendAllText(FilePath, line);
+                    File.AppendAllText(filePath, line);
                 }
                 catch (IOException)
                 {
