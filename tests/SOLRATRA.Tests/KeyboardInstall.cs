@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Microsoft.Win32;
 using SOLRATRA.FX.DeviceDiscovery.Win32.Classes;
@@ -47,13 +48,27 @@ namespace SOLRATRA.Tests
         /// <summary>
         /// A discovery on a thread with a synchronization context, as the background server runs it.
         /// </summary>
-        protected static BRATADEXDeviceDiscovery NewDiscovery()
+        protected BRATADEXDeviceDiscovery NewDiscovery()
         {
             SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
-            return new BRATADEXDeviceDiscovery();
+            var discovery = new BRATADEXDeviceDiscovery();
+            discoveries.Add(discovery);
+            return discovery;
         }
 
-        protected static bool WaitFor(Func<bool> condition, int milliseconds = 3000)
+        private readonly List<BRATADEXDeviceDiscovery> discoveries = new List<BRATADEXDeviceDiscovery>();
+
+        /// <summary>
+        /// A discovery's registry monitor cannot be stopped; after its test nothing listens to it, so
+        /// it no longer races later tests' discoveries to mark the keyboard initialized.
+        /// </summary>
+        private static void silence(BRATADEXDeviceDiscovery discovery)
+        {
+            var monitor = typeof(BRATADEXDeviceDiscovery).GetField("_registryMonitor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(discovery);
+            monitor.GetType().GetField("RegChanged", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(monitor, null);
+        }
+
+        internal static bool WaitFor(Func<bool> condition, int milliseconds = 3000)
         {
             var watch = Stopwatch.StartNew();
             while (!condition())
@@ -67,6 +82,7 @@ namespace SOLRATRA.Tests
 
         public void Dispose()
         {
+            discoveries.ForEach(silence);
             foreach (var path in entries)
             {
                 Registry.LocalMachine.DeleteSubKeyTree(path, false);

@@ -26,7 +26,7 @@ namespace SOLRATRA.Tests
         /// <summary>
         /// A POWERBROADCAST_SETTING as the system sends it: the setting, the data length, a 4-byte value.
         /// </summary>
-        private static IntPtr broadcast(Guid setting, int value)
+        internal static IntPtr broadcast(Guid setting, int value)
         {
             var data = Marshal.AllocHGlobal(24);
             Marshal.Copy(setting.ToByteArray(), 0, data, 16);

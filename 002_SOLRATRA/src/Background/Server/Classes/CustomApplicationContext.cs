@@ -28,12 +28,28 @@ namespace SOLRATRA.Background.Server.Classes
 
 		private readonly RemotingServiceClass remotingService = new RemotingServiceClass();
 
+		private readonly SOLRATRALaunchHelper launchHelper;
+		private readonly AlienFXAPIServer alienFXAPIServer;
+		private readonly PowerManagementServer powerManagementServer;
+		private readonly GKModeManagerServer gkModeManagerServer;
+		private readonly FXNotifier fxNotifier;
 		private readonly GraphicsAmplifierScanCodeListener graphicsAmplifierScanCodeListener;
+
+		private readonly ClientSponsor sponsor = new ClientSponsor();
 
 		public CustomApplicationContext()
 		{
-			// A second instance finds the port taken and stops here, before it creates anything.
-			remotingService.Start(PortName);
+			// A second instance finds the port taken and stops here, before it creates anything
+			// (where the named mutex of Program is only seen by its own process).
+			try
+			{
+				remotingService.Start(PortName);
+			}
+			catch (Exception ex)
+			{
+				logger?.WriteError("Background server: another instance holds the IPC port", null, ex.ToString());
+				Environment.Exit(1);
+			}
 
 			// Discovery and the power server capture the UI thread's context, so it goes in first.
 			SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
@@ -42,24 +58,31 @@ namespace SOLRATRA.Background.Server.Classes
 
 			// Created before the first discovery pass, so it hears of devices connected for the
 			// first time.
-			var launchHelper = new SOLRATRALaunchHelper();
-			var alienFXAPIServer = new AlienFXAPIServer();
-			var powerManagementServer = new PowerManagementServer();
-			var gkModeManagerServer = new GKModeManagerServer();
-			var fxNotifier = new FXNotifier();
+			launchHelper = new SOLRATRALaunchHelper();
+			alienFXAPIServer = new AlienFXAPIServer();
+			powerManagementServer = new PowerManagementServer();
+			gkModeManagerServer = new GKModeManagerServer();
+			fxNotifier = new FXNotifier();
 
 			graphicsAmplifierScanCodeListener = new GraphicsAmplifierScanCodeListener();
 			graphicsAmplifierScanCodeListener.Initialize();
 
-			// Published objects never expire, so they live as long as the process.
-			LifetimeServices.LeaseTime = TimeSpan.Zero;
-			RemotingServices.Marshal(alienFXAPIServer, nameof(IRPCAlienFXAPIServer), typeof(IRPCAlienFXAPIServer));
-			RemotingServices.Marshal(powerManagementServer, nameof(IRPCPowerManagementServer), typeof(IRPCPowerManagementServer));
-			RemotingServices.Marshal(gkModeManagerServer, nameof(IRPCGKModeNotifierServer), typeof(IRPCGKModeNotifierServer));
-			RemotingServices.Marshal(launchHelper, nameof(IRPCLaunchManagerServer), typeof(IRPCLaunchManagerServer));
-			RemotingServices.Marshal(fxNotifier, nameof(FXNotifier));
+			publish(alienFXAPIServer, nameof(IRPCAlienFXAPIServer), typeof(IRPCAlienFXAPIServer));
+			publish(powerManagementServer, nameof(IRPCPowerManagementServer), typeof(IRPCPowerManagementServer));
+			publish(gkModeManagerServer, nameof(IRPCGKModeNotifierServer), typeof(IRPCGKModeNotifierServer));
+			publish(launchHelper, nameof(IRPCLaunchManagerServer), typeof(IRPCLaunchManagerServer));
+			publish(fxNotifier, nameof(FXNotifier), typeof(FXNotifier));
 
 			logger?.WriteLine($"Background server: servers published on ipc://{PortName}");
+		}
+
+		/// <summary>
+		/// The sponsor renews every published object's lease, so each lives as long as the process.
+		/// </summary>
+		private void publish(MarshalByRefObject server, string uri, Type type)
+		{
+			RemotingServices.Marshal(server, uri, type);
+			sponsor.Register(server);
 		}
 	}
 }
