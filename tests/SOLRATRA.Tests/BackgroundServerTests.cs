@@ -14,6 +14,7 @@ using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using SOLRATRA.Background.Server.Classes;
 using SOLRATRA.Common.Enums;
+using SOLRATRA.FX.DeviceDiscovery.Win32.Classes;
 using SOLRATRA.Macro.Engine.Classes;
 using SOLRATRA.PM.Domain;
 using SOLRATRA.PM.Domain.Implementation;
@@ -79,6 +80,7 @@ namespace SOLRATRA.Tests
             uiThread = new Thread(() =>
             {
                 context = new CustomApplicationContext();
+                discoveries.Add(BRATADEXDeviceDiscovery.Instance);
                 uiContext = SynchronizationContext.Current;
                 ready.Set();
                 Application.Run(context);
@@ -108,7 +110,7 @@ namespace SOLRATRA.Tests
             handler(IntPtr.Zero, SettingsWatcherAPIMap.WM_POWERBROADCAST, new IntPtr(SettingsWatcherAPIMap.PBT_POWERSETTINGCHANGE), PowerWatcherTests.broadcast(setting, value), ref handled);
         }
 
-        public new void Dispose()
+        public override void Dispose()
         {
             Lighting.DeviceAddOrRemovedEvent -= Sink.DeviceAddOrRemoved;
             Launch.LaunchAppInForegroundEvent -= Sink.LaunchAppInForeground;
@@ -256,8 +258,9 @@ namespace SOLRATRA.Tests
             }
             finally
             {
-                run("kill", service.Id.ToString()).WaitForExit();
-                service.WaitForExit(10000);
+                // Killed outright: a child of the test host may inherit a mask that blocks SIGTERM.
+                service.Kill();
+                service.WaitForExit();
                 File.Delete(lockFile);
             }
             Assert.False(server.GameShift.ReadGameShiftValue());

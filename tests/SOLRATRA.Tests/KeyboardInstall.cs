@@ -56,7 +56,7 @@ namespace SOLRATRA.Tests
             return discovery;
         }
 
-        private readonly List<BRATADEXDeviceDiscovery> discoveries = new List<BRATADEXDeviceDiscovery>();
+        protected readonly List<BRATADEXDeviceDiscovery> discoveries = new List<BRATADEXDeviceDiscovery>();
 
         /// <summary>
         /// A discovery's registry monitor cannot be stopped; after its test nothing listens to it, so
@@ -80,7 +80,7 @@ namespace SOLRATRA.Tests
             return true;
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             discoveries.ForEach(silence);
             foreach (var path in entries)
