@@ -28,11 +28,7 @@ namespace SOLRATRA.Background.Server.Classes
 
 		private readonly RemotingServiceClass remotingService = new RemotingServiceClass();
 
-		private readonly SOLRATRALaunchHelper launchHelper;
-		private readonly AlienFXAPIServer alienFXAPIServer;
 		private readonly PowerManagementServer powerManagementServer;
-		private readonly GKModeManagerServer gkModeManagerServer;
-		private readonly FXNotifier fxNotifier;
 		private readonly GraphicsAmplifierScanCodeListener graphicsAmplifierScanCodeListener;
 
 		private readonly ClientSponsor sponsor = new ClientSponsor();
@@ -58,11 +54,11 @@ namespace SOLRATRA.Background.Server.Classes
 
 			// Created before the first discovery pass, so it hears of devices connected for the
 			// first time.
-			launchHelper = new SOLRATRALaunchHelper();
-			alienFXAPIServer = new AlienFXAPIServer();
+			var launchHelper = new SOLRATRALaunchHelper();
+			var alienFXAPIServer = new AlienFXAPIServer();
 			powerManagementServer = new PowerManagementServer();
-			gkModeManagerServer = new GKModeManagerServer();
-			fxNotifier = new FXNotifier();
+			var gkModeManagerServer = new GKModeManagerServer();
+			var fxNotifier = new FXNotifier();
 
 			graphicsAmplifierScanCodeListener = new GraphicsAmplifierScanCodeListener();
 			graphicsAmplifierScanCodeListener.Initialize();
