@@ -1,4 +1,5 @@
-/* Stand-in for the Windows power API (powrprof.dll): an in-memory power-scheme store. */
+/* Stand-in for the Windows power API (powrprof.dll): the machine's power-scheme store, kept in one
+   file that every process shares. */
 /* Seeded with the three default schemes and the few Windows settings the code names; power status
    and platform role come from Linux's power-supply and sleep-state files. */
 #include <ctype.h>
@@ -7,6 +8,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <sys/stat.h>
 #include <time.h>
 #include <unistd.h>
 
@@ -227,11 +229,34 @@ static void seed_schemes(void)
     memcpy(active, schemes[0].id, 16);
 }
 
-__attribute__((constructor)) static void seed(void)
+/* Calls visit on every name, description, units and possible value the store holds. */
+static void each_blob(void (*visit)(blob_t *, FILE *), FILE *f)
+{
+    for (int i = 0; i < nschemes; i++) { visit(&schemes[i].name, f); visit(&schemes[i].description, f); }
+    for (int i = 0; i < nsubgroups; i++) { visit(&subgroups[i].name, f); visit(&subgroups[i].description, f); }
+    for (int i = 0; i < nsettings; i++) {
+        visit(&settings[i].name, f); visit(&settings[i].description, f); visit(&settings[i].units, f);
+        for (int k = 0; k < MAX_POSSIBLE; k++) { visit(&settings[i].possible[k].name, f); visit(&settings[i].possible[k].value, f); }
+    }
+}
+
+static void drop_blob(blob_t *b, FILE *f) { free(b->data); b->data = NULL; b->size = 0; }
+
+static void save_blob(blob_t *b, FILE *f) { fwrite(&b->size, sizeof b->size, 1, f); fwrite(b->data, 1, b->size, f); }
+
+static void load_blob(blob_t *b, FILE *f)
+{
+    b->data = NULL;
+    if (fread(&b->size, sizeof b->size, 1, f) != 1 || !b->size || !(b->data = malloc(b->size)) || fread(b->data, 1, b->size, f) != b->size)
+        b->size = 0;
+}
+
+static void seed(void)
 {
     static const char *yes_no[] = { "No", "Yes" };
     static const char *actions[] = { "Do nothing", "Sleep", "Hibernate", "Shut down" };
-    srand((unsigned)time(NULL) ^ (unsigned)getpid());
+    each_blob(drop_blob, NULL);
+    nschemes = nsubgroups = nsettings = 0;
     seed_subgroup(NO_SUBGROUP, "Settings belonging to no subgroup");
     seed_subgroup("4f971e89-eebd-4455-a8de-9e59040e7347", "Power buttons and lid");
     seed_subgroup("238c9fa8-0aad-41ed-83f4-97be242c8f20", "Sleep");
@@ -252,10 +277,79 @@ __attribute__((constructor)) static void seed(void)
     seed_schemes();
 }
 
+/* The store's file: POWER_SCHEME_STORE, else power-schemes in TMPDIR or /tmp. Its tables are
+   written as they lie in memory, each name or value after them as its size and its bytes. */
+
+typedef struct { char path[1024]; int exists; dev_t dev; ino_t ino; off_t size; struct timespec mtime; } stamp_t;
+
+static stamp_t loaded;
+
+static void stamp(stamp_t *t)
+{
+    const char *path = getenv("POWER_SCHEME_STORE"), *dir = getenv("TMPDIR");
+    struct stat st;
+    memset(t, 0, sizeof *t);
+    if (path && *path) snprintf(t->path, sizeof t->path, "%s", path);
+    else snprintf(t->path, sizeof t->path, "%s/power-schemes", dir && *dir ? dir : "/tmp");
+    if (stat(t->path, &st)) return;
+    t->exists = 1;
+    t->dev = st.st_dev;
+    t->ino = st.st_ino;
+    t->size = st.st_size;
+    t->mtime = st.st_mtim;
+}
+
+/* Reads the store again when its file changed since this process last read or wrote it; without
+   the file, the store starts from the seed. */
+static void load(void)
+{
+    stamp_t now;
+    stamp(&now);
+    if (!memcmp(&now, &loaded, sizeof now)) return;
+    loaded = now;
+    FILE *f = now.exists ? fopen(now.path, "rb") : NULL;
+    if (!f) { seed(); return; }
+    each_blob(drop_blob, NULL);
+    if (fread(active, 16, 1, f) != 1 || fread(&nschemes, sizeof nschemes, 1, f) != 1 || fread(schemes, sizeof *schemes, (size_t)nschemes, f) != (size_t)nschemes
+        || fread(&nsubgroups, sizeof nsubgroups, 1, f) != 1 || fread(subgroups, sizeof *subgroups, (size_t)nsubgroups, f) != (size_t)nsubgroups
+        || fread(&nsettings, sizeof nsettings, 1, f) != 1 || fread(settings, sizeof *settings, (size_t)nsettings, f) != (size_t)nsettings)
+        nschemes = nsubgroups = nsettings = 0;
+    each_blob(load_blob, f);
+    fclose(f);
+}
+
+/* Writes the store after a change that succeeded, through a new file that replaces the old one. */
+static DWORD save(DWORD result)
+{
+    char temporary[1100];
+    if (result != OK) return result;
+    snprintf(temporary, sizeof temporary, "%s.%d", loaded.path, (int)getpid());
+    FILE *f = fopen(temporary, "wb");
+    if (!f) return result;
+    fwrite(active, 16, 1, f);
+    fwrite(&nschemes, sizeof nschemes, 1, f);
+    fwrite(schemes, sizeof *schemes, (size_t)nschemes, f);
+    fwrite(&nsubgroups, sizeof nsubgroups, 1, f);
+    fwrite(subgroups, sizeof *subgroups, (size_t)nsubgroups, f);
+    fwrite(&nsettings, sizeof nsettings, 1, f);
+    fwrite(settings, sizeof *settings, (size_t)nsettings, f);
+    each_blob(save_blob, f);
+    fclose(f);
+    rename(temporary, loaded.path);
+    stamp(&loaded);
+    return result;
+}
+
+__attribute__((constructor)) static void start(void)
+{
+    srand((unsigned)time(NULL) ^ (unsigned)getpid());
+}
+
 /* Schemes */
 
 DWORD PowerGetActiveScheme(void *root, unsigned char **scheme)
 {
+    load();
     memcpy(returned, active, 16);
     *scheme = returned;
     return OK;
@@ -263,13 +357,15 @@ DWORD PowerGetActiveScheme(void *root, unsigned char **scheme)
 
 DWORD PowerSetActiveScheme(void *root, const unsigned char *scheme)
 {
+    load();
     if (!find_scheme(scheme)) return ERROR_FILE_NOT_FOUND;
     memcpy(active, scheme, 16);
-    return OK;
+    return save(OK);
 }
 
 DWORD PowerDuplicateScheme(void *root, const unsigned char *source, unsigned char **destination)
 {
+    load();
     scheme_t *from = find_scheme(source);
     if (!from) return ERROR_FILE_NOT_FOUND;
     if (nschemes == MAX_SCHEMES) return ERROR_ACCESS_DENIED;
@@ -284,24 +380,26 @@ DWORD PowerDuplicateScheme(void *root, const unsigned char *source, unsigned cha
     to->id[8] = (to->id[8] & 0x3F) | 0x80;
     memcpy(returned, to->id, 16);
     *destination = returned;
-    return OK;
+    return save(OK);
 }
 
 /* The active scheme cannot be deleted. */
 DWORD PowerDeleteScheme(void *root, const unsigned char *scheme)
 {
+    load();
     scheme_t *s = find_scheme(scheme);
     if (!s) return ERROR_FILE_NOT_FOUND;
     if (!memcmp(s->id, active, 16)) return ERROR_ACCESS_DENIED;
     free(s->name.data);
     free(s->description.data);
     memmove(s, s + 1, (size_t)(schemes + --nschemes - s) * sizeof *s);
-    return OK;
+    return save(OK);
 }
 
 /* Drops the scheme's own values but its personality, so it reads its personality's defaults. */
 DWORD PowerRestoreIndividualDefaultPowerScheme(const unsigned char *scheme)
 {
+    load();
     scheme_t *s = find_scheme(scheme);
     if (!s) return ERROR_FILE_NOT_FOUND;
     guid_t personality;
@@ -309,21 +407,23 @@ DWORD PowerRestoreIndividualDefaultPowerScheme(const unsigned char *scheme)
     value_t keep = *find_value(s, personality, 1);
     s->nvalues = 1;
     s->values[0] = keep;
-    return OK;
+    return save(OK);
 }
 
 DWORD PowerRestoreDefaultPowerSchemes(void)
 {
+    load();
     for (int i = 0; i < nschemes; i++) {
         free(schemes[i].name.data);
         free(schemes[i].description.data);
     }
     seed_schemes();
-    return OK;
+    return save(OK);
 }
 
 DWORD PowerEnumerate(void *root, const unsigned char *scheme, const unsigned char *subgroup, DWORD access, DWORD index, unsigned char *buffer, DWORD *size)
 {
+    load();
     const unsigned char *found = NULL;
     if (access == ACCESS_SCHEME) {
         if (index < (DWORD)nschemes) found = schemes[index].id;
@@ -374,16 +474,16 @@ static DWORD write_text(const unsigned char *scheme, const unsigned char *subgro
 }
 
 DWORD PowerReadFriendlyName(void *root, const unsigned char *scheme, const unsigned char *subgroup, const unsigned char *setting, unsigned char *buffer, DWORD *size)
-{ return read_text(scheme, subgroup, setting, 0, buffer, size); }
+{ load(); return read_text(scheme, subgroup, setting, 0, buffer, size); }
 
 DWORD PowerWriteFriendlyName(void *root, const unsigned char *scheme, const unsigned char *subgroup, const unsigned char *setting, const unsigned char *buffer, DWORD size)
-{ return write_text(scheme, subgroup, setting, 0, buffer, size); }
+{ load(); return save(write_text(scheme, subgroup, setting, 0, buffer, size)); }
 
 DWORD PowerReadDescription(void *root, const unsigned char *scheme, const unsigned char *subgroup, const unsigned char *setting, unsigned char *buffer, DWORD *size)
-{ return read_text(scheme, subgroup, setting, 1, buffer, size); }
+{ load(); return read_text(scheme, subgroup, setting, 1, buffer, size); }
 
 DWORD PowerWriteDescription(void *root, const unsigned char *scheme, const unsigned char *subgroup, const unsigned char *setting, const unsigned char *buffer, DWORD size)
-{ return write_text(scheme, subgroup, setting, 1, buffer, size); }
+{ load(); return save(write_text(scheme, subgroup, setting, 1, buffer, size)); }
 
 /* Values: a scheme's own value, else its personality's default. */
 
@@ -412,16 +512,16 @@ static DWORD write_value(const unsigned char *scheme, const unsigned char *subgr
 }
 
 DWORD PowerReadACValueIndex(void *root, const unsigned char *scheme, const unsigned char *subgroup, const unsigned char *setting, DWORD *value)
-{ return read_value(scheme, subgroup, setting, AC, value); }
+{ load(); return read_value(scheme, subgroup, setting, AC, value); }
 
 DWORD PowerReadDCValueIndex(void *root, const unsigned char *scheme, const unsigned char *subgroup, const unsigned char *setting, DWORD *value)
-{ return read_value(scheme, subgroup, setting, DC, value); }
+{ load(); return read_value(scheme, subgroup, setting, DC, value); }
 
 DWORD PowerWriteACValueIndex(void *root, const unsigned char *scheme, const unsigned char *subgroup, const unsigned char *setting, DWORD value)
-{ return write_value(scheme, subgroup, setting, AC, value); }
+{ load(); return save(write_value(scheme, subgroup, setting, AC, value)); }
 
 DWORD PowerWriteDCValueIndex(void *root, const unsigned char *scheme, const unsigned char *subgroup, const unsigned char *setting, DWORD value)
-{ return write_value(scheme, subgroup, setting, DC, value); }
+{ load(); return save(write_value(scheme, subgroup, setting, DC, value)); }
 
 /* Defaults are kept per personality, named by its default scheme or by any scheme of it. */
 
@@ -446,21 +546,22 @@ static DWORD write_default(const unsigned char *personality, const unsigned char
 }
 
 DWORD PowerReadACDefaultIndex(void *root, const unsigned char *personality, const unsigned char *subgroup, const unsigned char *setting, DWORD *value)
-{ return read_default(personality, subgroup, setting, AC, value); }
+{ load(); return read_default(personality, subgroup, setting, AC, value); }
 
 DWORD PowerReadDCDefaultIndex(void *root, const unsigned char *personality, const unsigned char *subgroup, const unsigned char *setting, DWORD *value)
-{ return read_default(personality, subgroup, setting, DC, value); }
+{ load(); return read_default(personality, subgroup, setting, DC, value); }
 
 DWORD PowerWriteACDefaultIndex(void *root, const unsigned char *personality, const unsigned char *subgroup, const unsigned char *setting, DWORD value)
-{ return write_default(personality, subgroup, setting, AC, value); }
+{ load(); return save(write_default(personality, subgroup, setting, AC, value)); }
 
 DWORD PowerWriteDCDefaultIndex(void *root, const unsigned char *personality, const unsigned char *subgroup, const unsigned char *setting, DWORD value)
-{ return write_default(personality, subgroup, setting, DC, value); }
+{ load(); return save(write_default(personality, subgroup, setting, DC, value)); }
 
 /* Setting definitions */
 
 DWORD PowerCreateSetting(void *root, const unsigned char *subgroup, const unsigned char *setting)
 {
+    load();
     if (!subgroup || !setting) return ERROR_INVALID_PARAMETER;
     if (find_setting(subgroup, setting)) return OK;
     if (nsettings == MAX_SETTINGS || !add_subgroup(subgroup)) return ERROR_ACCESS_DENIED;
@@ -468,12 +569,13 @@ DWORD PowerCreateSetting(void *root, const unsigned char *subgroup, const unsign
     memset(s, 0, sizeof *s);
     memcpy(s->subgroup, subgroup, 16);
     memcpy(s->id, setting, 16);
-    return OK;
+    return save(OK);
 }
 
 /* Removes one setting, or with no setting a whole subgroup and its settings. */
 DWORD PowerRemovePowerSetting(const unsigned char *subgroup, const unsigned char *setting)
 {
+    load();
     int removed = 0;
     for (int i = 0; subgroup && i < nsettings; i++)
         if (!memcmp(settings[i].subgroup, subgroup, 16) && (!setting || !memcmp(settings[i].id, setting, 16))) {
@@ -486,21 +588,23 @@ DWORD PowerRemovePowerSetting(const unsigned char *subgroup, const unsigned char
         memmove(g, g + 1, (size_t)(subgroups + --nsubgroups - g) * sizeof *g);
         removed = 1;
     }
-    return removed ? OK : ERROR_FILE_NOT_FOUND;
+    return save(removed ? OK : ERROR_FILE_NOT_FOUND);
 }
 
 DWORD PowerReadSettingAttributes(const unsigned char *subgroup, const unsigned char *setting)
 {
+    load();
     setting_t *s = find_setting(subgroup, setting);
     return s ? s->attributes : 0;
 }
 
 DWORD PowerWriteSettingAttributes(const unsigned char *subgroup, const unsigned char *setting, DWORD attributes)
 {
+    load();
     setting_t *s = find_setting(subgroup, setting);
     if (!s) return ERROR_FILE_NOT_FOUND;
     s->attributes = attributes;
-    return OK;
+    return save(OK);
 }
 
 static DWORD *range_field(const unsigned char *subgroup, const unsigned char *setting, int field)
@@ -525,36 +629,38 @@ static DWORD write_range(const unsigned char *subgroup, const unsigned char *set
 }
 
 DWORD PowerReadValueMin(void *root, const unsigned char *subgroup, const unsigned char *setting, DWORD *value)
-{ return read_range(subgroup, setting, 0, value); }
+{ load(); return read_range(subgroup, setting, 0, value); }
 
 DWORD PowerReadValueMax(void *root, const unsigned char *subgroup, const unsigned char *setting, DWORD *value)
-{ return read_range(subgroup, setting, 1, value); }
+{ load(); return read_range(subgroup, setting, 1, value); }
 
 DWORD PowerReadValueIncrement(void *root, const unsigned char *subgroup, const unsigned char *setting, DWORD *value)
-{ return read_range(subgroup, setting, 2, value); }
+{ load(); return read_range(subgroup, setting, 2, value); }
 
 DWORD PowerWriteValueMin(void *root, const unsigned char *subgroup, const unsigned char *setting, DWORD value)
-{ return write_range(subgroup, setting, 0, value); }
+{ load(); return save(write_range(subgroup, setting, 0, value)); }
 
 DWORD PowerWriteValueMax(void *root, const unsigned char *subgroup, const unsigned char *setting, DWORD value)
-{ return write_range(subgroup, setting, 1, value); }
+{ load(); return save(write_range(subgroup, setting, 1, value)); }
 
 DWORD PowerWriteValueIncrement(void *root, const unsigned char *subgroup, const unsigned char *setting, DWORD value)
-{ return write_range(subgroup, setting, 2, value); }
+{ load(); return save(write_range(subgroup, setting, 2, value)); }
 
 /* Only a range setting has units. */
 DWORD PowerReadValueUnitsSpecifier(void *root, const unsigned char *subgroup, const unsigned char *setting, unsigned char *buffer, DWORD *size)
 {
+    load();
     setting_t *s = find_setting(subgroup, setting);
     return s ? get_blob(&s->units, buffer, size) : ERROR_FILE_NOT_FOUND;
 }
 
 DWORD PowerWriteValueUnitsSpecifier(void *root, const unsigned char *subgroup, const unsigned char *setting, const unsigned char *buffer, DWORD size)
 {
+    load();
     setting_t *s = find_setting(subgroup, setting);
     if (!s) return ERROR_FILE_NOT_FOUND;
     set_blob(&s->units, buffer, size);
-    return OK;
+    return save(OK);
 }
 
 /* Possible values of a discrete setting, by index */
@@ -568,24 +674,27 @@ static possible_t *find_possible(const unsigned char *subgroup, const unsigned c
 }
 
 DWORD PowerCreatePossibleSetting(void *root, const unsigned char *subgroup, const unsigned char *setting, DWORD index)
-{ return find_possible(subgroup, setting, index, 1) ? OK : ERROR_FILE_NOT_FOUND; }
+{ load(); return save(find_possible(subgroup, setting, index, 1) ? OK : ERROR_FILE_NOT_FOUND); }
 
 DWORD PowerReadPossibleFriendlyName(void *root, const unsigned char *subgroup, const unsigned char *setting, DWORD index, unsigned char *buffer, DWORD *size)
 {
+    load();
     possible_t *p = find_possible(subgroup, setting, index, 0);
     return p ? get_blob(&p->name, buffer, size) : ERROR_FILE_NOT_FOUND;
 }
 
 DWORD PowerWritePossibleFriendlyName(void *root, const unsigned char *subgroup, const unsigned char *setting, DWORD index, const unsigned char *buffer, DWORD size)
 {
+    load();
     possible_t *p = find_possible(subgroup, setting, index, 0);
     if (!p) return ERROR_FILE_NOT_FOUND;
     set_blob(&p->name, buffer, size);
-    return OK;
+    return save(OK);
 }
 
 DWORD PowerReadPossibleValue(void *root, const unsigned char *subgroup, const unsigned char *setting, DWORD *type, DWORD index, unsigned char *buffer, DWORD *size)
 {
+    load();
     possible_t *p = find_possible(subgroup, setting, index, 0);
     if (!p) return ERROR_FILE_NOT_FOUND;
     *type = p->type;
@@ -594,11 +703,12 @@ DWORD PowerReadPossibleValue(void *root, const unsigned char *subgroup, const un
 
 DWORD PowerWritePossibleValue(void *root, const unsigned char *subgroup, const unsigned char *setting, DWORD type, DWORD index, const unsigned char *buffer, DWORD size)
 {
+    load();
     possible_t *p = find_possible(subgroup, setting, index, 0);
     if (!p) return ERROR_FILE_NOT_FOUND;
     p->type = type;
     set_blob(&p->value, buffer, size);
-    return OK;
+    return save(OK);
 }
 
 /* The machine: sleep states from /sys/power/state, power supplies from the folder named by

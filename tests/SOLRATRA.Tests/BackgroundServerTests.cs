@@ -51,6 +51,7 @@ namespace SOLRATRA.Tests
         public const string AmplifierDriver = @"SOFTWARE\Cyberel\GraphicsAmplifier";
         public const string AmplifierDevice = @"SOFTWARE\Cyberel\System\BRATADEXCapableDevices\2.0\{BB836E04-4505-41A8-990C-9D2BD35EA33B}";
 
+        private readonly string store = PowerStoreTest.FreshStore();
         private readonly Thread uiThread;
         private SynchronizationContext uiContext;
         private CustomApplicationContext context;
@@ -122,6 +123,7 @@ namespace SOLRATRA.Tests
             ChannelServices.UnregisterChannel(ChannelServices.GetChannel("ipc"));
             Registry.LocalMachine.DeleteSubKeyTree(AmplifierDriver, false);
             Registry.LocalMachine.DeleteSubKeyTree(AmplifierDevice, false);
+            File.Delete(store);
             base.Dispose();
         }
     }
@@ -216,6 +218,7 @@ namespace SOLRATRA.Tests
             Assert.True(server.Power.SavePowerPlanSettingsValues(id, "[{\"Item1\":\"" + Settings.AlienFX + "\",\"Item2\":0,\"Item3\":0}]"));
             Assert.False(server.Power.SavePowerPlanSettingsValues(id, "[{\"Item1\":\"" + Guid.Empty + "\",\"Item2\":0,\"Item3\":0}]"));
             Assert.True(server.Power.ActivatePowerPlan(id));
+            Assert.False(server.Power.DeletePowerPlan(id));
 
             var stored = ClassFactory.newPowerPlanManager();
             Assert.Equal("Gaming 2", stored.ActivePlan.Name);

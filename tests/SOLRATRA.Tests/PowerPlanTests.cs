@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using SOLRATRA.PM.Domain;
 using SOLRATRA.PM.Domain.Implementation;
@@ -9,16 +10,28 @@ using Xunit;
 namespace SOLRATRA.Tests
 {
     /// <summary>
-    /// Puts the power-scheme store's schemes and the flyout's preferred plans back as the test found them.
+    /// Gives the test a fresh power-scheme store of its own, and puts the flyout's preferred plans
+    /// back as the test found them.
     /// </summary>
     public abstract class PowerStoreTest : IDisposable
     {
         protected readonly PowerProf api = new PowerProf();
         private readonly Dictionary<Guid, Guid> preferred = new PreferredAPI().getAll();
+        private readonly string store = FreshStore();
+
+        /// <summary>
+        /// Points the power API at a store file that does not exist yet, so it starts from its seed.
+        /// </summary>
+        public static string FreshStore()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "power-schemes-" + Guid.NewGuid());
+            Environment.SetEnvironmentVariable("POWER_SCHEME_STORE", path);
+            return path;
+        }
 
         public virtual void Dispose()
         {
-            api.PowerRestoreDefaultPowerSchemes();
+            File.Delete(store);
             foreach (var p in preferred)
                 new PreferredAPI().update(p.Key, p.Value);
         }
@@ -78,13 +91,27 @@ namespace SOLRATRA.Tests
         }
 
         [Fact]
+        public void ManagerWritesTheSelectedPlansEditOnUpdate()
+        {
+            var manager = ClassFactory.newPowerPlanManager();
+            var plan = manager.ActivePlan;
+            var lighting = lightingEditedOff(manager);
+            Assert.True(manager.IsDirty);
+
+            manager.update();
+
+            Assert.False(manager.IsDirty);
+            Assert.Equal(0, storedAC(plan.Id, Settings.AlienFX, lighting.SubGroup.Id));
+        }
+
+        [Fact]
         public void CancelReloadsEditedSettingsFromTheStoreAndWritesNothing()
         {
             var manager = ClassFactory.newPowerPlanManager();
             var plan = manager.ActivePlan;
             var lighting = lightingEditedOff(manager);
 
-            plan.cancel();
+            manager.cancel();
 
             Assert.False(plan.IsDirty);
             Assert.Equal(1, lighting.CurrentACIndex);

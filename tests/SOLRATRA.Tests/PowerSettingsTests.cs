@@ -13,12 +13,6 @@ namespace SOLRATRA.Tests
         private static readonly Guid testGroup = new Guid("5b0b6f55-3c1e-4b7a-9f0e-2d7c2a0c9e11");
         private static readonly Guid testSetting = new Guid("0c4e2f7d-8a51-4e62-b3f9-6a1d2e8b7c30");
 
-        public override void Dispose()
-        {
-            api.PowerRemovePowerSetting(testGroup);
-            base.Dispose();
-        }
-
         [Fact]
         public void ProductLightingSettingIsPublishedIntoEveryPlanAndOfferedAsQuickSetting()
         {

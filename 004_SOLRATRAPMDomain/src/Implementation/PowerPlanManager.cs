@@ -128,8 +128,7 @@ namespace SOLRATRA.PM.Domain.Implementation
         }
 
         /// <summary>
-        /// Built fresh on every call from a freshly enumerated plan list, so it never holds a stale
-        /// set of plans.
+        /// Built fresh on every call from the current plan list and the selected plan.
         /// </summary>
         public IPowerPlan AllPlansComposite
         {

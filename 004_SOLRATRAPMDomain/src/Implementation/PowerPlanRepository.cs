@@ -30,12 +30,11 @@ namespace SOLRATRA.PM.Domain.Implementation {
 		}
 
 		/// <summary>
-		/// Every read re-enumerates from the API and replaces the cached list.
+		/// The cached list; the API is enumerated only when nothing is cached yet.
 		/// </summary>
 		public List<IPowerPlan> Plans {
 			get {
-				this.plans = allPlans();
-				return this.plans;
+				return this.plans ?? allPlans();
 			}
 		}
 

@@ -3,6 +3,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Management;
+using System.ComponentModel;
 
 namespace SOLRATRA.PM.Domain.Implementation
 {
@@ -14,6 +15,8 @@ namespace SOLRATRA.PM.Domain.Implementation
     {
         private void assertSuccess(uint hresult, string operation)
         {
+            if (hresult != 0)
+                throw new Win32Exception((int)hresult, $"Power API: {operation} failed with error {hresult}");
         }
 
         /// <summary>
@@ -215,7 +218,7 @@ namespace SOLRATRA.PM.Domain.Implementation
             uint hresult;
             // The declared size counts UTF-16 bytes plus a 2-byte terminator. For example, "Fast"
             // gives 4 * 2 + 2 = 10.
-            hresult = PowerProfMap.PowerWritePossibleFriendlyName(IntPtr.Zero, subGroup.ToByteArray(), setting.ToByteArray(), (uint)index, Encoding.Unicode.GetBytes(name), (uint)(name.Length * 2 + 2));
+            hresult = PowerProfMap.PowerWritePossibleFriendlyName(IntPtr.Zero, subGroup.ToByteArray(), setting.ToByteArray(), (uint)index, Encoding.Unicode.GetBytes(name + "\0"), (uint)(name.Length * 2 + 2));
             assertSuccess(hresult, "write possible friendly name");
         }
 
@@ -291,36 +294,36 @@ namespace SOLRATRA.PM.Domain.Implementation
         {
             // Null subgroup and setting make the scheme itself the target. The size is the UTF-16
             // length plus the terminator.
-            uint hresult = PowerProfMap.PowerWriteFriendlyName(IntPtr.Zero, scheme.ToByteArray(), null, null, Encoding.Unicode.GetBytes(name), (uint)(name.Length * 2 + 2));
+            uint hresult = PowerProfMap.PowerWriteFriendlyName(IntPtr.Zero, scheme.ToByteArray(), null, null, Encoding.Unicode.GetBytes(name + "\0"), (uint)(name.Length * 2 + 2));
             assertSuccess(hresult, "write friendly name for scheme");
         }
 
         public void PowerWriteFriendlyName(Guid scheme, Guid subGroup, string name)
         {
-            uint hresult = PowerProfMap.PowerWriteFriendlyName(IntPtr.Zero, scheme.ToByteArray(), subGroup.ToByteArray(), null, Encoding.Unicode.GetBytes(name), (uint)(name.Length * 2 + 2));
+            uint hresult = PowerProfMap.PowerWriteFriendlyName(IntPtr.Zero, scheme.ToByteArray(), subGroup.ToByteArray(), null, Encoding.Unicode.GetBytes(name + "\0"), (uint)(name.Length * 2 + 2));
             assertSuccess(hresult, "write friendly name for subGroup");
         }
 
         public void PowerWriteFriendlyName(Guid scheme, Guid subGroup, Guid setting, string name)
         {
-            uint hresult = PowerProfMap.PowerWriteFriendlyName(IntPtr.Zero, scheme.ToByteArray(), subGroup.ToByteArray(), setting.ToByteArray(), Encoding.Unicode.GetBytes(name), (uint)(name.Length * 2 + 2));
+            uint hresult = PowerProfMap.PowerWriteFriendlyName(IntPtr.Zero, scheme.ToByteArray(), subGroup.ToByteArray(), setting.ToByteArray(), Encoding.Unicode.GetBytes(name + "\0"), (uint)(name.Length * 2 + 2));
             assertSuccess(hresult, "write friendly name for setting");
         }
         public void PowerWriteDescription(Guid scheme, string name)
         {
-            uint hresult = PowerProfMap.PowerWriteDescription(IntPtr.Zero, scheme.ToByteArray(), null, null, Encoding.Unicode.GetBytes(name), (uint)(name.Length * 2 + 2));
+            uint hresult = PowerProfMap.PowerWriteDescription(IntPtr.Zero, scheme.ToByteArray(), null, null, Encoding.Unicode.GetBytes(name + "\0"), (uint)(name.Length * 2 + 2));
             assertSuccess(hresult, "write description for scheme");
         }
 
         public void PowerWriteDescription(Guid scheme, Guid subGroup, string name)
         {
-            uint hresult = PowerProfMap.PowerWriteDescription(IntPtr.Zero, scheme.ToByteArray(), subGroup.ToByteArray(), null, Encoding.Unicode.GetBytes(name), (uint)(name.Length * 2 + 2));
+            uint hresult = PowerProfMap.PowerWriteDescription(IntPtr.Zero, scheme.ToByteArray(), subGroup.ToByteArray(), null, Encoding.Unicode.GetBytes(name + "\0"), (uint)(name.Length * 2 + 2));
             assertSuccess(hresult, "write description for subGroup");
         }
 
         public void PowerWriteDescription(Guid scheme, Guid subGroup, Guid setting, string name)
         {
-            uint hresult = PowerProfMap.PowerWriteDescription(IntPtr.Zero, scheme.ToByteArray(), subGroup.ToByteArray(), setting.ToByteArray(), Encoding.Unicode.GetBytes(name), (uint)(name.Length * 2 + 2));
+            uint hresult = PowerProfMap.PowerWriteDescription(IntPtr.Zero, scheme.ToByteArray(), subGroup.ToByteArray(), setting.ToByteArray(), Encoding.Unicode.GetBytes(name + "\0"), (uint)(name.Length * 2 + 2));
             assertSuccess(hresult, "write description for setting");
         }
 
@@ -381,7 +384,7 @@ namespace SOLRATRA.PM.Domain.Implementation
 
         public void PowerWriteValueUnitsSpecifier(Guid subGroup, Guid setting, string units)
         {
-            uint hresult = PowerProfMap.PowerWriteValueUnitsSpecifier(IntPtr.Zero, subGroup.ToByteArray(), setting.ToByteArray(), Encoding.Unicode.GetBytes(units), (uint)(units.Length * 2 + 2));
+            uint hresult = PowerProfMap.PowerWriteValueUnitsSpecifier(IntPtr.Zero, subGroup.ToByteArray(), setting.ToByteArray(), Encoding.Unicode.GetBytes(units + "\0"), (uint)(units.Length * 2 + 2));
             assertSuccess(hresult, "write value units specifier");
         }
 
