@@ -124,7 +124,7 @@ namespace Intrepid.FX.API.Core.Common
 
         public API_Result SaveCustomAnimation(IAnimationAPI animation)
         {
-            return apply($"default animation {animation.ID} saved", () => DefaultAnimation = animation);
+            return apply($"default animation {animation.ID} saved: {describe(animation)}", () => DefaultAnimation = animation);
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace Intrepid.FX.API.Core.Common
         /// </summary>
         public API_Result PlayAnimation(IAnimationAPI animation)
         {
-            return apply($"animation {animation.ID} playing", () =>
+            return apply($"animation {animation.ID} playing: {describe(animation)}", () =>
             {
                 foreach (var sequence in animation.Sequence)
                 {
@@ -227,11 +227,26 @@ namespace Intrepid.FX.API.Core.Common
 
         private API_Result show(IPredefinedAnimationAPI animation)
         {
-            return apply($"predefined animation {animation.ID} playing", () =>
+            return apply($"predefined animation {animation.ID} playing: {describe(animation.LEDs, animation.Name, animation.Colors, animation.Brightness, animation.Speed)}", () =>
             {
                 setColor(animation.LEDs, animation.Colors?.FirstOrDefault() ?? 0);
                 PlayingAnimation = animation.ID;
             });
+        }
+
+        /// <summary>
+        /// Each sequence's LEDs with its actions; an action's brightness is its first colour's
+        /// alpha in percent, as the keyboard shows it.
+        /// </summary>
+        private static string describe(IAnimationAPI animation)
+        {
+            return string.Join("; ", animation.Sequence.Select(s => string.Join(", ", s.Actions.Select(a =>
+                describe(s.LEDs, a.Effect.ToString(), a.Color, a.Color?.Length > 0 ? (int)(100 * (a.Color[0] >> 24) / 255) : 100, a.Speed)))));
+        }
+
+        private static string describe(IEnumerable<int> leds, string effect, uint[] colors, int brightness, int tempo)
+        {
+            return $"LEDs {string.Join(" ", leds ?? Enumerable.Empty<int>())}: {effect} colours {string.Join(" ", (colors ?? new uint[0]).Select(c => c.ToString("X8")))} brightness {brightness} tempo {tempo}";
         }
 
         private void setColor(IEnumerable<int> leds, uint color)

@@ -176,6 +176,10 @@ namespace SOLRATRA.Macro.Engine.Classes
             {
                 logger?.WriteLine("MacroEngine: input line not understood: " + line);
             }
+            catch (Exception ex)
+            {
+                logger?.WriteError("MacroEngine: input line failed, skipped", line, ex.ToString());
+            }
         }
 
         private static uint parseNumber(string text)

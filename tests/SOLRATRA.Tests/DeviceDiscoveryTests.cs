@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using SOLRATRA.FX.DeviceDiscovery.Win32.Classes;
@@ -71,6 +72,23 @@ namespace SOLRATRA.Tests
             Assert.Empty(discovery.AllDevices);
 
             Install("2.1");
+
+            Assert.True(WaitFor(() => changes > 0, 10000));
+            Assert.Equal(Model, Assert.Single(discovery.AllDevices).Model);
+        }
+
+        [Fact]
+        public void ValueCorrectedByAnotherProcessIsPickedUp()
+        {
+            Install("2.1", dll: "/nonexistent/Keyboard.dll");
+            var discovery = NewDiscovery();
+            var changes = 0;
+            discovery.DeviceAddOrRemoved += sender => Interlocked.Increment(ref changes);
+            discovery.Discover();
+            Thread.Sleep(1500);
+
+            var set = $@"var k = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@""{DeviceInfoReader.RootPath}\2.1\Test{Model}"", true); k.SetValue(""CommunicationDLL"", @""{KeyboardDll}""); k.Close();";
+            Process.Start("csharp", "-e '" + set + "'").WaitForExit();
 
             Assert.True(WaitFor(() => changes > 0, 10000));
             Assert.Equal(Model, Assert.Single(discovery.AllDevices).Model);

@@ -32,14 +32,18 @@ namespace SOLRATRA.FX.DeviceDiscovery.Win32.Classes
 
         public List<IAFXDeviceInfo> Find()
         {
-            // Reopened on every call: under Mono, closing another key of this path (as the
-            // device colour lookup does) leaves a key kept open unusable.
+            // Opened on every call and closed after it: under Mono, a key's values are read again
+            // only once no key of its path is open, so a key kept open would hide what another
+            // process writes.
             openRootRegistryKey();
 
             var deviceList = new List<IAFXDeviceInfo>();
             var regEntries = getRegistryEntries();
             if (regEntries == null)
+            {
+                rootRegistryKey?.Close();
                 return deviceList;
+            }
 
             // Revisions are read from the highest name down, so on a Model, VID and PID duplicate
             // the entry from the newer revision wins; for example 2.2 is read before 2.0.
@@ -64,6 +68,7 @@ namespace SOLRATRA.FX.DeviceDiscovery.Win32.Classes
                 
             }
 
+            rootRegistryKey.Close();
             return deviceList;
         }
 
@@ -210,6 +215,7 @@ namespace SOLRATRA.FX.DeviceDiscovery.Win32.Classes
                     infoList.Add(new BRATADEXDeviceInfo(vid, pid, model, description, deviceType, supportedInterfaces, communicationDLL));
                     devKey.Close();
                 }
+                revisionKey.Close();
                 return infoList;
             }
             catch 

@@ -76,13 +76,15 @@ namespace SOLRATRA.FX.DeviceDiscovery.Win32.Classes
         }
 
         /// <summary>
-        /// Keys are opened afresh on every reading and never closed: under Mono, closing a key
-        /// leaves every other open key of the same path unusable, including the discovery's own.
+        /// Keys are opened afresh on every reading and closed after it: under Mono, a key's values
+        /// are read again only once no key of its path is open, so a key kept open would hide
+        /// what another process writes.
         /// </summary>
         private string takeSnapshot()
         {
             var text = new StringBuilder();
-            appendKey(RegistryKey.OpenBaseKey(hive, RegistryView.Registry64).OpenSubKey(keyPath, false), text);
+            using (var key = RegistryKey.OpenBaseKey(hive, RegistryView.Registry64).OpenSubKey(keyPath, false))
+                appendKey(key, text);
             return text.ToString();
         }
 
@@ -102,7 +104,8 @@ namespace SOLRATRA.FX.DeviceDiscovery.Win32.Classes
             foreach (var name in key.GetSubKeyNames().OrderBy(n => n, StringComparer.OrdinalIgnoreCase))
             {
                 text.Append('[').Append(name);
-                appendKey(key.OpenSubKey(name, false), text);
+                using (var subKey = key.OpenSubKey(name, false))
+                    appendKey(subKey, text);
                 text.Append(']');
             }
         }
