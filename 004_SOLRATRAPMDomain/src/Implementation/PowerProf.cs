@@ -148,8 +148,8 @@ namespace SOLRATRA.PM.Domain.Implementation
         }
 
         /// <summary>
-        /// Returns an empty string both when the size query fails and when the read fails, so
-        /// callers cannot tell a failure from an absent units text.
+        /// Returns an empty string when the size query fails, so callers cannot tell a failed query
+        /// from an absent units text; a failed read throws.
         /// </summary>
         public string PowerReadValueUnitsSpecifier(Guid subGroup, Guid setting)
         {
@@ -162,8 +162,6 @@ namespace SOLRATRA.PM.Domain.Implementation
             var rv = new byte[bufSize];
             hresult = PowerProfMap.PowerReadValueUnitsSpecifier(IntPtr.Zero, subGroup.ToByteArray(), setting.ToByteArray(), rv, ref bufSize);
             assertSuccess(hresult, "read units specifier");
-            if (hresult != 0)
-                return string.Empty;
 
             return Encoding.Unicode.GetString(rv).Replace("\0", "");
         }
