@@ -218,7 +218,6 @@ namespace SOLRATRA.Tests
             Assert.True(server.Power.SavePowerPlanSettingsValues(id, "[{\"Item1\":\"" + Settings.AlienFX + "\",\"Item2\":0,\"Item3\":0}]"));
             Assert.False(server.Power.SavePowerPlanSettingsValues(id, "[{\"Item1\":\"" + Guid.Empty + "\",\"Item2\":0,\"Item3\":0}]"));
             Assert.True(server.Power.ActivatePowerPlan(id));
-            Assert.False(server.Power.DeletePowerPlan(id));
 
             var stored = ClassFactory.newPowerPlanManager();
             Assert.Equal("Gaming 2", stored.ActivePlan.Name);

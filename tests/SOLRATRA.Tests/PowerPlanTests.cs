@@ -73,6 +73,7 @@ namespace SOLRATRA.Tests
             Assert.Equal(manager.getPlan(Personality.Balanced.Id).ACValues, gaming.ACValues);
 
             manager.rename(gaming.Id, "Racing");
+            Assert.Equal("Racing", manager.getPlan(gaming.Id).Name);
             Assert.True(manager.updateSetting(gaming.Id, Settings.AlienFX, 0, 0));
             manager.update(gaming.Id);
             manager.activate(gaming.Id);
@@ -108,13 +109,14 @@ namespace SOLRATRA.Tests
         public void CancelReloadsEditedSettingsFromTheStoreAndWritesNothing()
         {
             var manager = ClassFactory.newPowerPlanManager();
-            var plan = manager.ActivePlan;
+            var plan = manager.SelectedPlan = manager.ActivePlan;
             var lighting = lightingEditedOff(manager);
 
             manager.cancel();
 
             Assert.False(plan.IsDirty);
             Assert.Equal(1, lighting.CurrentACIndex);
+            Assert.Equal(1, plan.ACValues[Settings.AlienFX]);
             Assert.Equal(1, storedAC(plan.Id, Settings.AlienFX, lighting.SubGroup.Id));
         }
 

@@ -32,6 +32,13 @@ namespace SOLRATRA.Tests
         }
 
         [Fact]
+        public void UacProbeThatTheStoreRefusesCountsAsUacOn()
+        {
+            api.PowerRemovePowerSetting(Settings.Additional, Settings.PasswordOnWake);
+            Assert.True(new UacAPI { API = api }.IsUACEnabled);
+        }
+
+        [Fact]
         public void StealthDisablesEverySettingUntilItIsTurnedOff()
         {
             var manager = ClassFactory.newPowerPlanManager();

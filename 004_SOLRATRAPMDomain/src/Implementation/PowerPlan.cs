@@ -251,8 +251,7 @@ namespace SOLRATRA.PM.Domain.Implementation
 		}
 
 		/// <summary>
-		/// Reloads the system value into the setting objects for each marked key; the cached
-		/// dictionaries keep the edited values.
+		/// Reloads the system value into the cache and the setting objects for each marked key.
 		/// </summary>
 		public void cancel()
 		{
@@ -287,10 +286,10 @@ namespace SOLRATRA.PM.Domain.Implementation
 		}
 
 		public void restoreACValue(ISetting setting) {
-            setting.CurrentACIndex = this.api.PowerReadACValueIndex(this.id, setting.SubGroup.Id, setting.Id);
+            setting.CurrentACIndex = this.acValues[setting.Id] = this.api.PowerReadACValueIndex(this.id, setting.SubGroup.Id, setting.Id);
         }
 		public void restoreDCValue(ISetting setting) {
-            setting.CurrentDCIndex = this.api.PowerReadDCValueIndex(this.id, setting.SubGroup.Id, setting.Id);
+            setting.CurrentDCIndex = this.dcValues[setting.Id] = this.api.PowerReadDCValueIndex(this.id, setting.SubGroup.Id, setting.Id);
         }
 
 		/// <summary>

@@ -92,6 +92,7 @@ namespace SOLRATRA.PM.Domain.Implementation {
 
 		public void rename(Guid id, string name) {
 			api.PowerWriteFriendlyName(id, name);
+			byPowerPlanId(id).Name = name;
 		}
 	}
 }

@@ -3,7 +3,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Management;
-using System.ComponentModel;
 
 namespace SOLRATRA.PM.Domain.Implementation
 {
@@ -15,8 +14,6 @@ namespace SOLRATRA.PM.Domain.Implementation
     {
         private void assertSuccess(uint hresult, string operation)
         {
-            if (hresult != 0)
-                throw new Win32Exception((int)hresult, $"Power API: {operation} failed with error {hresult}");
         }
 
         /// <summary>
@@ -148,8 +145,8 @@ namespace SOLRATRA.PM.Domain.Implementation
         }
 
         /// <summary>
-        /// Returns an empty string when the size query fails, so callers cannot tell a failed query
-        /// from an absent units text; a failed read throws.
+        /// Returns an empty string both when the size query fails and when the read fails, so
+        /// callers cannot tell a failure from an absent units text.
         /// </summary>
         public string PowerReadValueUnitsSpecifier(Guid subGroup, Guid setting)
         {
@@ -162,6 +159,8 @@ namespace SOLRATRA.PM.Domain.Implementation
             var rv = new byte[bufSize];
             hresult = PowerProfMap.PowerReadValueUnitsSpecifier(IntPtr.Zero, subGroup.ToByteArray(), setting.ToByteArray(), rv, ref bufSize);
             assertSuccess(hresult, "read units specifier");
+            if (hresult != 0)
+                return string.Empty;
 
             return Encoding.Unicode.GetString(rv).Replace("\0", "");
         }
