@@ -240,6 +240,7 @@ namespace SOLRATRA.FX.DeviceDiscovery.Win32.Classes
 
         private void deviceDisconnected(object sender)
         {
+            appUiSynchronizationContext?.Send(s => releaseDevicesFromRepositories(), null);
             Task.Run(new Action(() => { DeviceAddOrRemoved?.Invoke(this); }));
         }
 

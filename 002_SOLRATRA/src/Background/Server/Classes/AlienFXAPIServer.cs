@@ -252,10 +252,9 @@ namespace SOLRATRA.Background.Server.Classes
 
 			if (currentDevices != null)
 			{
-				// Discovery keeps disconnected devices in its list, so they are split by
-				// IsConnected and compared with the cached list.
+				// Discovery keeps a disconnected device in its list, or drops it once released, so a
+				// cached device that is not among the connected ones counts as removed.
 				var newconnectedDevices = currentDevices.Where((d) => d.IsConnected == true).ToList();
-				var newDisconnectedDevices = currentDevices.Where((d) => d.IsConnected == false).ToList();
 
 				List<IDeviceManager> deviceAdd = new List<IDeviceManager>();
 				List<IDeviceManager> deviceRemove = new List<IDeviceManager>();
@@ -271,7 +270,7 @@ namespace SOLRATRA.Background.Server.Classes
 						}
 					}
 
-					foreach (var d in newDisconnectedDevices)
+					foreach (var d in this._allDevices.Except(newconnectedDevices).ToList())
 					{
 						if (this._allDevices.Contains(d))
 						{
