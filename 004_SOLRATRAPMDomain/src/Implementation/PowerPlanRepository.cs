@@ -4,7 +4,7 @@ namespace SOLRATRA.PM.Domain.Implementation {
 	using SOLRATRA.PM.Domain.Interfaces;
 
 	/// <summary>
-	/// Keeps the list from the last enumeration; byPowerPlanId, create and remove work on that
+	/// Keeps the list from the last enumeration; byPowerPlanId, create, remove and rename work on that
 	/// cached list.
 	/// </summary>
 	public class PowerPlanRepository : IPowerPlanRepository {
