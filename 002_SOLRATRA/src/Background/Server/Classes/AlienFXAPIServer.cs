@@ -272,11 +272,8 @@ namespace SOLRATRA.Background.Server.Classes
 
 					foreach (var d in this._allDevices.Except(newconnectedDevices).ToList())
 					{
-						if (this._allDevices.Contains(d))
-						{
-							this._allDevices.Remove(d);
-							deviceRemove.Add(d);
-						}
+						this._allDevices.Remove(d);
+						deviceRemove.Add(d);
 					}
 				}
 
