@@ -38,11 +38,10 @@ namespace SOLRATRA.Common.Remoting
             // ipc tittle
             properties["name"] = "ipc";
 
-            // express remoting parameters
+            // express remoting parameters: clients' event delegates and the objects passed back
+            // need the full level, so only the account that runs this process may connect
             properties["typeFilterLevel"] = TypeFilterLevel.Full;
-            SecurityIdentifier sidEveryone = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
-            string everyoneAccount = sidEveryone.Translate(typeof(NTAccount)).Value;
-            properties["authorizedGroup"] = everyoneAccount;
+            properties["authorizedGroup"] = WindowsIdentity.GetCurrent().Name;
 
             // create channel
             _channel = new IpcChannel(properties, clientProvider, serverProvider);
