@@ -49,7 +49,8 @@ namespace System.Management
         private ManagementObject(ManagementObject bound) : base(bound.ClassName, bound.Properties) { }
 
         /// <summary>
-        /// Binds to the instance at path, written as Class.Key='value', in the scope's namespace.
+        /// Binds to the instance at path, written as Class.Key='value' where a backslash or a quote
+        /// in the value is escaped by a backslash, in the scope's namespace.
         /// </summary>
         public ManagementObject(string scope, string path, ObjectGetOptions options) : this(WmiRepository.Bind(scope, path)) { }
 
@@ -64,7 +65,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         private readonly List<ManagementObject> objects;
 
@@ -76,9 +77,11 @@ namespace System.Management
         public int Count => objects.Count;
 
         public IEnumerator GetEnumerator() => objects.GetEnumerator();
+
+        public void Dispose() { }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private readonly string scope;
         private readonly string query;
@@ -93,5 +96,7 @@ namespace System.Management
         {
             return new ManagementObjectCollection(WmiRepository.Select(scope, query));
         }
+
+        public void Dispose() { }
     }
 }

@@ -85,7 +85,8 @@ namespace System.Management
             var m = path.Match(objectPath);
             if (!m.Success)
                 throw new ManagementException("Invalid object path");
-            var bound = instancesOf(scope, m.Groups[1].Value).FirstOrDefault(o => matches(o, m.Groups[2].Value, m.Groups[3].Value));
+            var value = Regex.Replace(m.Groups[3].Value, @"\\(.)", "$1");
+            var bound = instancesOf(scope, m.Groups[1].Value).FirstOrDefault(o => matches(o, m.Groups[2].Value, value));
             if (bound == null)
                 throw new ManagementException("Not found");
             return bound;

@@ -25,7 +25,7 @@ void *RegisterServiceCtrlHandlerEx(const char *name, handler_ex handler, void *c
     return NULL;
 }
 
-int SetServiceStatus(int handle, const service_status *status)
+int SetServiceStatus(intptr_t handle, const service_status *status)
 {
     if (handle <= 0 || handle >= MAX_SERVICES || !services[handle].used || !status) return 0;
     services[handle].status = *status;

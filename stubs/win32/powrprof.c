@@ -65,7 +65,15 @@ static subgroup_t subgroups[MAX_SUBGROUPS];
 static int nsubgroups;
 static setting_t settings[MAX_SETTINGS];
 static int nsettings;
-static guid_t active, returned;
+static guid_t active;
+
+/* A GUID handed back is allocated per call, as the system allocates it; the caller frees it. */
+static unsigned char *returned_guid(const unsigned char *id)
+{
+    unsigned char *copy = malloc(16);
+    if (copy) memcpy(copy, id, 16);
+    return copy;
+}
 
 static const char *personality_ids[3] = {
     "a1841308-3541-4fab-bc81-f71556f20b4a", "8c5e7fda-e8bf-4a96-9a85-a6e23a8c635c", "381b4222-f694-41f0-9685-ff5bb260df2e" };
@@ -350,8 +358,7 @@ __attribute__((constructor)) static void start(void)
 DWORD PowerGetActiveScheme(void *root, unsigned char **scheme)
 {
     load();
-    memcpy(returned, active, 16);
-    *scheme = returned;
+    *scheme = returned_guid(active);
     return OK;
 }
 
@@ -378,8 +385,7 @@ DWORD PowerDuplicateScheme(void *root, const unsigned char *source, unsigned cha
     for (int i = 0; i < 16; i++) to->id[i] = (unsigned char)rand();
     to->id[7] = (to->id[7] & 0x0F) | 0x40;
     to->id[8] = (to->id[8] & 0x3F) | 0x80;
-    memcpy(returned, to->id, 16);
-    *destination = returned;
+    *destination = returned_guid(to->id);
     return save(OK);
 }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Microsoft.Win32;
 using SOLRATRA.PM.Domain;
 using SOLRATRA.PM.Domain.Implementation;
 using SOLRATRA.PM.Domain.Interfaces;
@@ -182,6 +183,23 @@ namespace SOLRATRA.Tests
             Assert.Contains(balanced, manager.PreferredPlans);
             Assert.Empty(manager.AdditionalPlans);
             Assert.Equal(Personality.Balanced.Id, new PreferredAPI().getAll()[Personality.Balanced.Id]);
+
+            // The only plan of its personality leaves no plan to promote.
+            manager.delete(Personality.PowerSaver.Id);
+            Assert.DoesNotContain(manager.PreferredPlans, p => p.Personality == Personality.PowerSaver);
+        }
+
+        [Fact]
+        public void PreferredPlansLeaveOutAPersonalityWithNoStoredPlan()
+        {
+            var flyout = (IntPtr.Size == 8 ? @"SOFTWARE\Wow6432Node\" : @"SOFTWARE\") + @"Microsoft\Windows\CurrentVersion\Applets\SysTray\BattMeter\Flyout";
+            using (var key = Registry.LocalMachine.OpenSubKey(flyout, true))
+                key.DeleteValue(Personality.PowerSaver.Id.ToString());
+
+            var preferred = new PreferredAPI().getAll();
+
+            Assert.False(preferred.ContainsKey(Personality.PowerSaver.Id));
+            Assert.Equal(Personality.Balanced.Id, preferred[Personality.Balanced.Id]);
         }
     }
 }

@@ -83,6 +83,17 @@ namespace SOLRATRA.Tests
         }
 
         [Fact]
+        public void ReaderEndsPossibleValuesAtARepeatedNameAndStartsEachSettingAfresh()
+        {
+            var lighting = ClassFactory.newPowerPlanManager().Scheme.findSetting(Settings.AlienFX).SubGroup.Id;
+            api.PowerWritePossibleFriendlyName(1, lighting, Settings.AlienFX, "Off");
+            var reader = new SettingsReader { API = api, Filter = new Filter(), SchemeGuid = Personality.Balanced.Id };
+
+            Assert.Equal(new[] { "Off" }, reader.readSetting(lighting, Settings.AlienFX).asDiscrete.PossibleValues.Select(v => v.Name));
+            Assert.Equal(new[] { "Off" }, reader.readSetting(lighting, Settings.AlienFX).asDiscrete.PossibleValues.Select(v => v.Name));
+        }
+
+        [Fact]
         public void HardwareRequirementsAreMetOnlyWhenEveryQueryFindsAnInstance()
         {
             var verifier = new WmiHardwareRequirement();

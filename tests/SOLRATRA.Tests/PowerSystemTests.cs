@@ -48,6 +48,10 @@ namespace SOLRATRA.Tests
             Assert.All(settings, s => Assert.False(s.Enabled));
             manager.IsOnStealth = false;
             Assert.All(settings, s => Assert.True(s.Enabled));
+
+            var unread = new PowerScheme { Reader = new DSSettingsReader() };
+            unread.StealthModeEnabled = true;
+            Assert.All(unread.SubGroups.SelectMany(g => g.Settings), s => Assert.False(s.Enabled));
         }
 
         [Fact]
@@ -161,6 +165,7 @@ namespace SOLRATRA.Tests
 
                 plans.delete(plan);
                 Assert.Null(plans.getPlan(plan));
+                plans.delete(plan);
                 file = new SettingsDS();
                 file.ReadXml(SettingsDS.appDS);
                 Assert.Empty(file.Plans.Rows);

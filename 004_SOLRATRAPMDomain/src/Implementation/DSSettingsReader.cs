@@ -22,11 +22,11 @@ namespace SOLRATRA.PM.Domain.Implementation
         }
 
         /// <summary>
-        /// The one stream is read to its end by ReadXml and is never rewound, so a second call on
-        /// the same instance reads nothing further.
+        /// The one stream is rewound before ReadXml reads it to its end, so each call reads it all.
         /// </summary>
         public IList<ISubGroup> readSubGroups() {
             SettingsDS ds = new SettingsDS();
+            fileStream.Position = 0;
             ds.ReadXml(fileStream);
 
             IList<ISubGroup> subGroups = new List<ISubGroup>();

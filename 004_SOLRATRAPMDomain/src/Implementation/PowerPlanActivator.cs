@@ -59,11 +59,10 @@ namespace SOLRATRA.PM.Domain.Implementation
 
         private void switchFor(IPowerPlan newPlan)
         {
-            // The check is outside the lock, so two threads may both pass it; the flag swap inside
-            // runs one at a time.
-            if (this.plan == newPlan) { return; }
+            // The check and the flag swap run one thread at a time.
             lock (activation)
             {
+                if (this.plan == newPlan) { return; }
                 newPlan.Active = true;
                 if (plan != null) { plan.Active = false; }
                 this.plan = newPlan;

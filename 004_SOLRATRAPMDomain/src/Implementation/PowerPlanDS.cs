@@ -61,8 +61,9 @@ namespace SOLRATRA.PM.Domain.Implementation
 
 		public void delete(IPowerPlan plan)
 		{
-			// getPlan may return null for an unknown plan, which RemovePlansRow does not accept.
-			this.ds.Plans.RemovePlansRow(this.getPlan(plan));
+			// getPlan returns null for a plan with no row, and then there is no row to remove.
+			SettingsDS.PlansRow row = this.getPlan(plan);
+			if (row != null) { this.ds.Plans.RemovePlansRow(row); }
 			this.save();
 		}
 	}

@@ -18,7 +18,7 @@ namespace SOLRATRA.PM.Domain.Implementation
 
         /// <summary>
         /// The API hands back a pointer to a GUID. PtrToStructure copies the 16 bytes it points to
-        /// into a managed Guid.
+        /// into a managed Guid, and the memory the API allocated is freed.
         /// </summary>
         public Guid PowerGetActiveScheme()
         {
@@ -27,7 +27,9 @@ namespace SOLRATRA.PM.Domain.Implementation
             hresult = PowerProfMap.PowerGetActiveScheme(IntPtr.Zero, ref scheme);
             assertSuccess(hresult, "retreive active scheme");
 
-            return (Guid)Marshal.PtrToStructure(scheme, typeof(Guid));
+            var active = (Guid)Marshal.PtrToStructure(scheme, typeof(Guid));
+            Marshal.FreeHGlobal(scheme);
+            return active;
         }
 
         /// <summary>
@@ -282,9 +284,11 @@ namespace SOLRATRA.PM.Domain.Implementation
             IntPtr newScheme = IntPtr.Zero;
             uint hresult = PowerProfMap.PowerDuplicateScheme(IntPtr.Zero, source.ToByteArray(), ref newScheme);
             assertSuccess(hresult, "duplicate scheme");
-            // As with the active scheme, the new scheme's GUID is copied out of the pointer the
-            // API returns.
-            return (Guid)Marshal.PtrToStructure(newScheme, typeof(Guid));
+            // As with the active scheme, the new scheme's GUID is copied out of the memory the
+            // API returns, which is then freed.
+            var duplicate = (Guid)Marshal.PtrToStructure(newScheme, typeof(Guid));
+            Marshal.FreeHGlobal(newScheme);
+            return duplicate;
         }
 
         public void PowerWriteFriendlyName(Guid scheme, string name)

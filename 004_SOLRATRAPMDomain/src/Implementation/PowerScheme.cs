@@ -68,7 +68,7 @@ namespace SOLRATRA.PM.Domain.Implementation
         {
             set
             {
-                foreach (var group in subGroups)
+                foreach (var group in SubGroups)
                 {
                     foreach (var setting in group.Settings)
                     {

@@ -18,14 +18,16 @@ namespace SOLRATRA.PM.Domain.Implementation
         public Dictionary<Guid, Guid> getAll()
         {
             var rv = new Dictionary<Guid, Guid>();
-            var key = Registry.LocalMachine.OpenSubKey(root);
+            using var key = Registry.LocalMachine.OpenSubKey(root);
             if (Personality.Personalities?.Values != null)
             {
                 foreach (Guid p in Personality.Personalities.Values)
                 {
-                    // Each value must hold text that parses as a GUID, which becomes that
-                    // personality's preferred plan id.
-                    rv.Add(p, new Guid(key.GetValue(p.ToString()).ToString()));
+                    // Each stored value must hold text that parses as a GUID, which becomes that
+                    // personality's preferred plan id; a personality with no value is left out.
+                    var value = key.GetValue(p.ToString());
+                    if (value != null)
+                        rv.Add(p, new Guid(value.ToString()));
                 }
             }
 
@@ -36,7 +38,7 @@ namespace SOLRATRA.PM.Domain.Implementation
         {
             // Opened writable. The plan GUID is stored as ExpandString text under the
             // personality's GUID name.
-            var key = Registry.LocalMachine.OpenSubKey(root, true);
+            using var key = Registry.LocalMachine.OpenSubKey(root, true);
             key.SetValue(personality.ToString(), preferredPlan.ToString(), RegistryValueKind.ExpandString);
         }
     }

@@ -112,9 +112,11 @@ namespace SOLRATRA.PM.Domain.Implementation
         private void removeFromPreferred(IPowerPlan deleted)
         {
             preferredPlans.Remove(deleted);
-            // Deleting a preferred plan promotes an additional plan of the same personality and
-            // records it in the registry.
-            moveToPreferred(firstAdditionalFor(deleted.Personality));
+            // Deleting a preferred plan promotes an additional plan of the same personality, if
+            // there is one, and records it in the registry.
+            var additional = firstAdditionalFor(deleted.Personality);
+            if (additional != null)
+                moveToPreferred(additional);
         }
 
         public void remove(IPowerPlan deleted)

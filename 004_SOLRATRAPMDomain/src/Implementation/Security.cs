@@ -37,6 +37,7 @@ namespace SOLRATRA.PM.Domain.Implementation
     public Int32 dwX;
     public Int32 dwY;
     public Int32 dwXSize;
+    public Int32 dwYSize;
     public Int32 dwXCountChars;
     public Int32 dwYCountChars;
     public Int32 dwFillAttribute;

@@ -124,7 +124,7 @@ namespace SOLRATRA.PM.Domain.Implementation
                 readSettingFields(setting);
 
                 valueIndex = 0;
-                var value = possibleValue;
+                string value = null;
                 while (hasMorePossibleValues)
                 {
                     // Reading the same name twice in a row is taken as the end of the list. An

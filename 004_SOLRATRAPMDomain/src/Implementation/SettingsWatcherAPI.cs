@@ -42,9 +42,8 @@ namespace SOLRATRA.PM.Domain.Implementation
         }
         private bool couldSetServiceStatus(IntPtr eventHandler, SettingsWatcherAPIMap.SERVICE_STATUS status)
         {
-            // SetServiceStatus returns nonzero when it succeeds. The handle is cut to 32 bits to
-            // match the declared int parameter.
-            return SettingsWatcherAPIMap.SetServiceStatus(eventHandler.ToInt32(), ref status) != 0;
+            // SetServiceStatus returns nonzero when it succeeds.
+            return SettingsWatcherAPIMap.SetServiceStatus(eventHandler, ref status) != 0;
         }
 
         public IPowerBroadcastSetting getPowerBroadcastSetting(IntPtr eventData)

@@ -29,7 +29,7 @@ namespace SOLRATRA.PM.Domain.Implementation
         public static extern IntPtr RegisterServiceCtrlHandlerEx(string lpServiceName, ServiceEventHandler cbex, IntPtr context); // servicebase.StatusHandle
 
         [DllImport("advapi32.dll")]
-        public static extern int SetServiceStatus(int hServiceStatus, ref SERVICE_STATUS lpServiceStatus); // set control accepted flags
+        public static extern int SetServiceStatus(IntPtr hServiceStatus, ref SERVICE_STATUS lpServiceStatus); // set control accepted flags
 
         [DllImport("User32", CallingConvention = CallingConvention.StdCall)]
         public static extern IntPtr RegisterPowerSettingNotification(

@@ -40,12 +40,13 @@ namespace SOLRATRA.PM.Domain.Implementation
         }
 
         IntPtr eventHandlerHandle = IntPtr.Zero;
+        ServiceEventHandler serviceEventHandler;
         protected override bool registerEventHandler()
         {
-            // The same method is passed as a new delegate both to the client and to the OS, and
-            // each object holds a reference to its delegate.
-            client.EventHandler = new ServiceEventHandler(eventHandler);
-            eventHandlerHandle = api.registerEventHandler(client.Name, new ServiceEventHandler(eventHandler));
+            // The client and the OS get the one delegate, which the field keeps alive for as
+            // long as the OS may call it.
+            client.EventHandler = serviceEventHandler = new ServiceEventHandler(eventHandler);
+            eventHandlerHandle = api.registerEventHandler(client.Name, serviceEventHandler);
             return api.watchPowerEvents(eventHandlerHandle);
         }
 

@@ -7,7 +7,7 @@ namespace SOLRATRA.PM.Domain.Implementation {
     private readonly Tools.WmiAPI WmiApiMap = new WmiAPIMap();
 
     private static string select(string className) => "SELECT * FROM " + className;
-    private static string pathFor(string className, string instanceName) => className + ".InstanceName='" + instanceName + "'";
+    private static string pathFor(string className, string instanceName) => className + ".InstanceName='" + instanceName.Replace(@"\", @"\\").Replace("'", @"\'") + "'";
 
     /// <summary>
     /// Retrieves a reference for the first instance found of the class sending a behalf
@@ -31,9 +31,10 @@ namespace SOLRATRA.PM.Domain.Implementation {
 
     private string firstInstanceNameOf(string className, string wmiRoot) {
       try {
-        var query = new ManagementObjectSearcher(wmiRoot, select(className));
+        using var query = new ManagementObjectSearcher(wmiRoot, select(className));
+        using var instances = query.Get();
         // Only the first instance found is used; any others are ignored.
-        foreach (ManagementObject current in query.Get())
+        foreach (ManagementObject current in instances)
           return current["InstanceName"].ToString();
       }
       catch {
