@@ -69,6 +69,11 @@ namespace Intrepid.FX.API.Core.Common
         /// </summary>
         public IDictionary<int, IList<IActionPerModeAPI>> KeyActions { get; } = new Dictionary<int, IList<IActionPerModeAPI>>();
 
+        /// <summary>
+        /// Whether the key actions were sent as temporary, kept only until the keyboard restarts.
+        /// </summary>
+        public bool KeyActionsAreTemporary { get; private set; }
+
         public int CurrentMode { get; private set; }
 
         public string FirmwareVersion { get; private set; } = "1.0.0";
@@ -173,8 +178,9 @@ namespace Intrepid.FX.API.Core.Common
 
         public API_Result SetKeyActions(IList<IActionPerKeyAPI> actionsPerKey, bool isTemporal)
         {
-            return apply($"key actions for keys {string.Join(" ", actionsPerKey.Select(k => k.KeyID))}", () =>
+            return apply($"{(isTemporal ? "temporary " : "")}key actions for keys {string.Join(" ", actionsPerKey.Select(k => k.KeyID))}", () =>
             {
+                KeyActionsAreTemporary = isTemporal;
                 KeyActions.Clear();
                 foreach (var key in actionsPerKey)
                     KeyActions[key.KeyID] = key.ActionsPerMode;

@@ -80,6 +80,10 @@ namespace SOLRATRA.Tests
             Assert.Equal(new[] { typeof(KeyboardEventAPI), typeof(TimeSpanEventAPI) }, storedMacro.Events.Select(e => e.GetType()));
             Assert.Same(down, Hid(0x02, 0x51));
             Assert.Same(down, Hid(0x02, 0x00));
+            Assert.False(keyboard.KeyActionsAreTemporary);
+
+            device.MacroManager.SetKeyActions(new List<ActionPerKey> { Bind(1, down) }, true);
+            Assert.True(keyboard.KeyActionsAreTemporary);
         }
 
         [Fact]

@@ -143,8 +143,7 @@ namespace SOLRATRA.FX.Ixsafen.Code.Win32.Macro
                 // reports Failure.
                 _lastActionsPerKey = actionsPerKey;
             }
-            // The isTemporal argument is not passed on; the device always receives false.
-            return macroManager.SetKeyActions(ActionPerKeyConverter.FromRPCtoAPI(actionsPerKey), false);
+            return macroManager.SetKeyActions(ActionPerKeyConverter.FromRPCtoAPI(actionsPerKey), isTemporal);
         }
 
         /// <inheritdoc cref="IMacroManager.CleanConfiguration"/>
