@@ -114,7 +114,7 @@ namespace SOLRATRA.FX.DeviceDiscovery.Win32.Classes
                 return;
 
             var newDevices = new List<string>();
-            foreach (var device in deviceRepoList.Keys)
+            foreach (var device in deviceRepoList.Keys.ToList())
             {
                 // A repository that exposes any Light or Peripheral device is never reported as a
                 // first connection.
@@ -252,13 +252,13 @@ namespace SOLRATRA.FX.DeviceDiscovery.Win32.Classes
                 initializeDevicesFromRepositories();
             }, null);
 
-            // The flag stops a second first-connection pass from starting while one is already
-            // running.
+            // The flag, set before the pass starts, stops a second first-connection pass from
+            // starting while one is already running.
             if (flag == false)
             {
+                flag = true;
                 Task.Run(() =>
                 {
-                    flag = true;
                     intializeConnectedDevices();
                     flag = false;
                 });

@@ -123,8 +123,8 @@ namespace SOLRATRA.FX.DeviceDiscovery.Win32.Classes
                 if (initRootRegistryKey == null)
                     return false;
                 // The model name becomes a subkey; CreateSubKey opens an existing key, so calling
-                // again is harmless.
-                initRootRegistryKey.CreateSubKey(device);
+                // again is harmless. The key it returns is closed at once.
+                initRootRegistryKey.CreateSubKey(device)?.Close();
                 return true;
             }
             catch (Exception)
@@ -194,13 +194,13 @@ namespace SOLRATRA.FX.DeviceDiscovery.Win32.Classes
                 return null;
             try
             {
-                var revisionKey = rootRegistryKey.OpenSubKey(revisionEntry, false);
+                using var revisionKey = rootRegistryKey.OpenSubKey(revisionEntry, false);
                 if (revisionKey == null)
                     return null;
                 var infoList = new List<IAFXDeviceInfo>();
                 foreach (var entry in deviceEntries)
                 {
-                    var devKey = revisionKey.OpenSubKey(entry, false);
+                    using var devKey = revisionKey.OpenSubKey(entry, false);
                     if (devKey == null)
                         continue;
                     var vid = devKey.GetValue("VID") as string;
@@ -209,7 +209,7 @@ namespace SOLRATRA.FX.DeviceDiscovery.Win32.Classes
                     var description = devKey.GetValue("Description") as string;
                     var communicationDLL = devKey.GetValue("CommunicationDLL") as string;
                     // Convert.ToInt32 turns a missing value into 0, while a non-numeric value
-                    // throws and ends the whole revision with null.
+                    // throws and ends the whole revision with null; the keys are closed either way.
                     var deviceType = Convert.ToInt32(devKey.GetValue("DeviceType"));
                     var supportedInterfaces = Convert.ToInt32(devKey.GetValue("SupportedInterfaces"));
                     infoList.Add(new BRATADEXDeviceInfo(vid, pid, model, description, deviceType, supportedInterfaces, communicationDLL));
