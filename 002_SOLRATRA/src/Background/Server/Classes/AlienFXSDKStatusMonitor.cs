@@ -26,7 +26,7 @@ namespace SOLRATRA.Background.Server.Classes
 			{
 				using (RegistryKey readBaseKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64))
 				{
-					RegistryKey solratraKeyRegistry = readBaseKey.OpenSubKey(solratraKey, true);
+					using RegistryKey solratraKeyRegistry = readBaseKey.OpenSubKey(solratraKey, true);
 
 					if (solratraKeyRegistry != null)
 					{
@@ -61,7 +61,7 @@ namespace SOLRATRA.Background.Server.Classes
 			{
 				using (RegistryKey currentUserKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64))
 				{
-					RegistryKey solratraKeyRegistry = currentUserKey.OpenSubKey(solratraKey, true);
+					using RegistryKey solratraKeyRegistry = currentUserKey.OpenSubKey(solratraKey, true);
 					if (solratraKeyRegistry != null)
 					{
 						var value = solratraKeyRegistry.GetValue(isAlienFXSDKEnabledKey);
@@ -103,7 +103,7 @@ namespace SOLRATRA.Background.Server.Classes
 				// TryParse leaves false on bad input.
 				bool.TryParse(value, out isEnable);
 
-				RegistryKey solratraKeyRegistry = currentUserKey.OpenSubKey(solratraKey, true);
+				using RegistryKey solratraKeyRegistry = currentUserKey.OpenSubKey(solratraKey, true);
 				if (solratraKeyRegistry != null)
 				{
 					if (solratraKeyRegistry.GetValue(isAlienFXSDKEnabledKey) == null)
@@ -127,7 +127,8 @@ namespace SOLRATRA.Background.Server.Classes
 
 			using (RegistryKey currentUserKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64))
 			{
-				currentUserKey.OpenSubKey(solratraKey, true)?.SetValue(isAlienFXSDKEngagedKey, Convert.ToInt32(isEngaged), RegistryValueKind.DWord);
+				using RegistryKey solratraKeyRegistry = currentUserKey.OpenSubKey(solratraKey, true);
+				solratraKeyRegistry?.SetValue(isAlienFXSDKEngagedKey, Convert.ToInt32(isEngaged), RegistryValueKind.DWord);
 			}
 		}
 
@@ -136,7 +137,7 @@ namespace SOLRATRA.Background.Server.Classes
 			// The key is never created; if the parent key is missing, nothing is written.
 			using (regKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64))
 			{
-				RegistryKey solratraKeyRegistry = regKey.OpenSubKey(solratraKey, true);
+				using RegistryKey solratraKeyRegistry = regKey.OpenSubKey(solratraKey, true);
 				if (solratraKeyRegistry == null)
 					return;
 

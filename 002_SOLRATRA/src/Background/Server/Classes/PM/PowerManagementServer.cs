@@ -217,6 +217,7 @@ namespace SOLRATRA.Background.Server.Classes.PM
                     }
                     catch (Exception)
                     {
+                        result = false;
                     }
                 }
             }
