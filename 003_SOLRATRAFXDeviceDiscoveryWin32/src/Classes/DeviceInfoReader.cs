@@ -213,9 +213,7 @@ namespace SOLRATRA.FX.DeviceDiscovery.Win32.Classes
                     var deviceType = Convert.ToInt32(devKey.GetValue("DeviceType"));
                     var supportedInterfaces = Convert.ToInt32(devKey.GetValue("SupportedInterfaces"));
                     infoList.Add(new BRATADEXDeviceInfo(vid, pid, model, description, deviceType, supportedInterfaces, communicationDLL));
-                    devKey.Close();
                 }
-                revisionKey.Close();
                 return infoList;
             }
             catch 
