@@ -235,7 +235,7 @@ namespace SOLRATRA.FX.DeviceDiscovery.Win32.Classes
         public string GetAuthorizedDeviceInfo() => DeviceInfoReader.GetAuthorizedDeviceInfo();
 
         #endregion
-        private static bool flag;
+        private static bool firstConnectionPassRunning;
         #region Device Callbacks
 
         private void deviceDisconnected(object sender)
@@ -254,13 +254,13 @@ namespace SOLRATRA.FX.DeviceDiscovery.Win32.Classes
 
             // The flag, set before the pass starts, stops a second first-connection pass from
             // starting while one is already running.
-            if (flag == false)
+            if (firstConnectionPassRunning == false)
             {
-                flag = true;
+                firstConnectionPassRunning = true;
                 Task.Run(() =>
                 {
                     intializeConnectedDevices();
-                    flag = false;
+                    firstConnectionPassRunning = false;
                 });
             }
             // Listeners are notified on a pool thread, so a handler never runs on the UI thread
