@@ -43,8 +43,8 @@ namespace SOLRATRA.Background.Server.Classes.PM
 
         #region IRPCPowerManagementServer
 
-        int _currentPowerSource = -1;
-        int _currentAlienFx = -1;
+        int _currentPowerSource = Settings.undefinedIndex;
+        int _currentAlienFx = Settings.undefinedIndex;
         
 
         public event IRPCPowerManagementServer.IsAlienFxOnChangedEventHandler IsAlienFxOnChangedEvent;
@@ -105,7 +105,7 @@ namespace SOLRATRA.Background.Server.Classes.PM
             this._currentPowerSource = setting.CurrentIndex;
             IsOnBatteryChangedEvent?.Invoke(this, IsOnBattery());
 
-            if (this._currentAlienFx != -1) return;
+            if (this._currentAlienFx != Settings.undefinedIndex) return;
             lock (this)
             {
                 if (_powerPlanManager.ActivePlan != null)
@@ -248,7 +248,7 @@ namespace SOLRATRA.Background.Server.Classes.PM
         {
             lock (this)
             {
-                if (_currentPowerSource == -1) return true;
+                if (_currentPowerSource == Settings.undefinedIndex) return true;
                 return (_currentPowerSource == 1);
             }
         }
@@ -257,7 +257,7 @@ namespace SOLRATRA.Background.Server.Classes.PM
         {
             lock (this)
             {
-                if (_currentAlienFx == -1) return true;
+                if (_currentAlienFx == Settings.undefinedIndex) return true;
                 return (_currentAlienFx == 1);
             }
         }
