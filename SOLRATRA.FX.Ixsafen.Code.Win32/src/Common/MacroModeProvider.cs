@@ -109,9 +109,9 @@ namespace SOLRATRA.FX.Ixsafen.Code.Win32.Common
         private KeyAction getKeyActionCallbackHid(byte[] hidData, long timeStamp, out ushort makeCode, out ushort flags, out ushort vKey, out uint message, out uint extraInformation)
         {
             KeyAction action = null;
-            makeCode = (ushort)0;
-            flags = (ushort)0;
-            vKey = (ushort)0;
+            makeCode = 0;
+            flags = 0;
+            vKey = 0;
             message = 0U;
             extraInformation = 0U;
 
