@@ -52,24 +52,24 @@ namespace SOLRATRA.FX.Ixsafen.Code.Win32.Macro
 
             try
             {
-                var macroCapabilities = metadata?.MacroInfo?.MacroCapabilities;
-                if (macroCapabilities == null)
+                var metadataMacroCapabilities = metadata?.MacroInfo?.MacroCapabilities;
+                if (metadataMacroCapabilities == null)
                 {
                     return Result.Failure;
                 }
 
                 // DelayRange is dereferenced without a null check; a missing range throws and the
                 // catch turns it into Failure.
-                SOLRATRA.FX.Core.Common.MinMaxValues delayRange = new SOLRATRA.FX.Core.Common.MinMaxValues(macroCapabilities.DelayRange.Min, macroCapabilities.DelayRange.Max, macroCapabilities.DelayRange.Step);
+                SOLRATRA.FX.Core.Common.MinMaxValues delayRange = new SOLRATRA.FX.Core.Common.MinMaxValues(metadataMacroCapabilities.DelayRange.Min, metadataMacroCapabilities.DelayRange.Max, metadataMacroCapabilities.DelayRange.Step);
 
                 RepetitionCapabilities repetitionCapabilities = new RepetitionCapabilities(
-                    macroCapabilities.SupportsKeyPressRepetition,
-                    macroCapabilities.SupportsWhileToggleRepetition,
+                    metadataMacroCapabilities.SupportsKeyPressRepetition,
+                    metadataMacroCapabilities.SupportsWhileToggleRepetition,
                     delayRange);
 
                 // Cast by numeric value, so the metadata's action values have to line up one to
                 // one with ActionType.
-                macroCapabilites = new MacroCapabilities((ActionType)macroCapabilities.SupportedActions, repetitionCapabilities);
+                macroCapabilites = new MacroCapabilities((ActionType)metadataMacroCapabilities.SupportedActions, repetitionCapabilities);
             }
             catch
             {
