@@ -203,29 +203,29 @@ namespace SOLRATRA.FX.Ixsafen.Code.Win32.Common
 
             try
             {
-                using (RegistryKey rk = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+                using (RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
                 {
                     // Searched in the 64-bit view, layout platform\device\{Model, Color}. A
                     // missing key throws inside this try, and the outer catch turns that into an
                     // empty string.
-                    using (RegistryKey rk2 = rk.OpenSubKey(@"SOFTWARE\Cyberel\System\BRATADEXCapableDevices"))
+                    using (RegistryKey capableDevicesKey = baseKey.OpenSubKey(@"SOFTWARE\Cyberel\System\BRATADEXCapableDevices"))
                     {
-                        var platformsNames = rk2.GetSubKeyNames();
+                        var platformsNames = capableDevicesKey.GetSubKeyNames();
 
                         foreach (var platformName in platformsNames)
                         {
-                            using (RegistryKey platform = rk2.OpenSubKey(platformName))
+                            using (RegistryKey platform = capableDevicesKey.OpenSubKey(platformName))
                             {
                                 var devices = platform.GetSubKeyNames();
-                                foreach (var key in devices)
+                                foreach (var deviceName in devices)
                                 {
-                                    using (RegistryKey rk3 = platform.OpenSubKey(key))
+                                    using (RegistryKey deviceKey = platform.OpenSubKey(deviceName))
                                     {
                                         // A bad device entry is ignored so the search goes on with
                                         // the next one.
                                         try
                                         {
-                                            string model = rk3.GetValue("Model") as string;
+                                            string model = deviceKey.GetValue("Model") as string;
 
                                             // Entries without a Model value are skipped; the first
                                             // entry whose Model equals this device's Model decides
@@ -234,7 +234,7 @@ namespace SOLRATRA.FX.Ixsafen.Code.Win32.Common
                                             {
                                                 if (model == Model)
                                                 {
-                                                    color = rk3.GetValue("Color") as string;
+                                                    color = deviceKey.GetValue("Color") as string;
                                                     if (color != null) return color;
                                                     return string.Empty;
                                                 }
