@@ -22,7 +22,7 @@ namespace SOLRATRA.FX.Ixsafen.Code.Win32.Common
             RPC.AnimationCapabilities capabilities = new RPC.AnimationCapabilities((SupportLevel)capsInfo.SupportLevel, (WorkingMode)capsInfo.WorkingMode, capsInfo.SupportsBrightnessCtrl, capsInfo.SupportsTempoCtrl, capsInfo.SupportsDurationCtrl, capsInfo.NumberOfColorSupported, (Direction)capsInfo.SupportedDirections, capsInfo.SupportsAngleCtrl, capsInfo.SupportedDurations);
 
             // The direction, angle and colour references are copied as they are, not cloned.
-            RPC.PredefinedAnimation newPredAnimation = new RPC.PredefinedAnimation(originalPredAnimation.ID, originalPredAnimation.Name, capabilities, originalPredAnimation.Direction, originalPredAnimation.Angle, null)
+            return new RPC.PredefinedAnimation(originalPredAnimation.ID, originalPredAnimation.Name, capabilities, originalPredAnimation.Direction, originalPredAnimation.Angle, null)
             {
                 Brightness = originalPredAnimation.Brightness,
                 Colors = originalPredAnimation.Colors,
@@ -31,8 +31,6 @@ namespace SOLRATRA.FX.Ixsafen.Code.Win32.Common
                 LEDs = originalPredAnimation.LEDs,
                 PlayOnEvent = originalPredAnimation.PlayOnEvent
             };
-
-            return newPredAnimation;
         }
 
         /// <summary>
@@ -41,7 +39,7 @@ namespace SOLRATRA.FX.Ixsafen.Code.Win32.Common
         /// </summary>
         public static IPredefinedAnimationAPI FromRPCtoAPI(RPC.PredefinedAnimation originalPredAnimation)
         {
-            IPredefinedAnimationAPI newPredAnimation = new PredefinedAnimationAPI()
+            return new PredefinedAnimationAPI()
             {
                 ID = originalPredAnimation.ID,
                 Name = originalPredAnimation.Name,
@@ -54,8 +52,6 @@ namespace SOLRATRA.FX.Ixsafen.Code.Win32.Common
                 Duration = originalPredAnimation.Duration,
                 Speed = originalPredAnimation.Tempo
             };
-
-            return newPredAnimation;
         }
     }
 }
