@@ -84,7 +84,7 @@ namespace SOLRATRA.PM.Domain.Implementation
         abstract protected bool registerEventHandler();
         abstract public int ControlFlag { get; }
 
-        const int PowerSettingEventTypeFlag = 0x8013; // PBT_POWERSETTINGCHANGE
-        const int PowerStatusChangeEventTypeFlag = 0x0A; // PBT_APMPOWERSTATUSCHANGE
+        const int PowerSettingEventTypeFlag = SettingsWatcherAPIMap.PBT_POWERSETTINGCHANGE;
+        const int PowerStatusChangeEventTypeFlag = SettingsWatcherAPIMap.PBT_APMPOWERSTATUSCHANGE;
     }
 }
