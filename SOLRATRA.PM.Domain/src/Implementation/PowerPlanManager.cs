@@ -326,10 +326,7 @@ namespace SOLRATRA.PM.Domain.Implementation
         /// </summary>
         public bool updateSetting(ISetting setting)
         {
-            bool isChange = false;
-            return isChange
-                |
-                 SelectedPlan.updateACValue(setting.Id, setting.CurrentACIndex)
+            return SelectedPlan.updateACValue(setting.Id, setting.CurrentACIndex)
                 | SelectedPlan.updateDCValue(setting.Id, setting.CurrentDCIndex);
         }
 
