@@ -207,12 +207,12 @@ namespace SOLRATRA.PM.Domain.Implementation
         {
             // A known plan is activated and remembered as preferred; a default personality with no
             // plan of its own is activated by id only, and is not added to the preferred plans.
-            if (powerPlanRepository.byPowerPlanId(powerPlanId) is IPowerPlan onPlan)
+            if (powerPlanRepository.byPowerPlanId(powerPlanId) is IPowerPlan plan)
             {
-                powerPlanActivator.activate(onPlan);
-                preferredRepository.add(onPlan);
+                powerPlanActivator.activate(plan);
+                preferredRepository.add(plan);
             }
-            else if (Personality.Defaults.Find(p => p.Id == powerPlanId) is Personality newPersonality)
+            else if (Personality.Defaults.Find(p => p.Id == powerPlanId) is Personality defaultPersonality)
             {
                 powerPlanActivator.activate(powerPlanId);
             }
