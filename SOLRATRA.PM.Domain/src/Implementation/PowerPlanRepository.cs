@@ -66,8 +66,8 @@ namespace SOLRATRA.PM.Domain.Implementation {
 
 			// now try to read Performance personality
 			try {
-				IPowerPlan personality = powerPlanReader.read(Personality.PerformanceId);
-				plans.Add(personality);
+				IPowerPlan performancePlan = powerPlanReader.read(Personality.PerformanceId);
+				plans.Add(performancePlan);
 			} catch {
 
 			}
