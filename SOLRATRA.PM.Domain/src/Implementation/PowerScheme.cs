@@ -31,10 +31,10 @@ namespace SOLRATRA.PM.Domain.Implementation
         /// </summary>
         public ISubGroup findGroup(Guid group)
         {
-            foreach (var tmp in SubGroups)
+            foreach (var subGroup in SubGroups)
             {
-                if (tmp.Id.Equals(group))
-                    return tmp;
+                if (subGroup.Id.Equals(group))
+                    return subGroup;
             }
             return null;
         }
@@ -46,10 +46,10 @@ namespace SOLRATRA.PM.Domain.Implementation
         {
             foreach (var group in SubGroups)
             {
-                foreach (var tmp in group.Settings)
+                foreach (var candidate in group.Settings)
                 {
-                    if (tmp.Id.Equals(setting))
-                        return tmp;
+                    if (candidate.Id.Equals(setting))
+                        return candidate;
                 }
             }
             return null;
