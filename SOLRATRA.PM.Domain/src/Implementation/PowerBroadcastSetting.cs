@@ -57,7 +57,6 @@ namespace SOLRATRA.PM.Domain.Implementation
 
 		private void extractCore(IntPtr lParam)
 		{
-			this.core = new SettingsWatcherAPIMap.POWERBROADCAST_SETTING();
 			this.core = (SettingsWatcherAPIMap.POWERBROADCAST_SETTING)Marshal.PtrToStructure(lParam, typeof(SettingsWatcherAPIMap.POWERBROADCAST_SETTING));
 		}
 
