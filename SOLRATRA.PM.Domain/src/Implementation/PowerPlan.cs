@@ -297,10 +297,10 @@ namespace SOLRATRA.PM.Domain.Implementation
 		/// </summary>
 		public void copyTo(IPowerPlan plan)
 		{
-			foreach (var key in this.acValues)
-			{ plan.updateACValue(key.Key, key.Value); }
-			foreach (var key in this.dcValues)
-			{ plan.updateDCValue(key.Key, key.Value); }
+			foreach (var entry in this.acValues)
+			{ plan.updateACValue(entry.Key, entry.Value); }
+			foreach (var entry in this.dcValues)
+			{ plan.updateDCValue(entry.Key, entry.Value); }
 		}
 		public void copyDirtyTo(IPowerPlan plan)
 		{
