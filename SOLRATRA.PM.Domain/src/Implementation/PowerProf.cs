@@ -36,13 +36,13 @@ namespace SOLRATRA.PM.Domain.Implementation
         /// One index step of enumeration. A nonzero result yields Guid.Empty, so callers count
         /// index up from 0 and stop at the first Guid.Empty.
         /// </summary>
-        private Guid PowerEnumerate(int index, byte[] scheme, byte[] subGroup, POWER_DATA_ACCESSOR flag)
+        private Guid PowerEnumerate(int index, byte[] scheme, byte[] subGroup, POWER_DATA_ACCESSOR access)
         {
             // 16 is the size of one GUID, which is all a single enumeration step returns.
             uint bufSize = 16;
             var rv = new byte[bufSize];
 
-            if (0 != PowerProfMap.PowerEnumerate(IntPtr.Zero, scheme, subGroup, flag, (uint)index, rv, ref bufSize))
+            if (0 != PowerProfMap.PowerEnumerate(IntPtr.Zero, scheme, subGroup, access, (uint)index, rv, ref bufSize))
                 return Guid.Empty;
 
             return new Guid(rv);
