@@ -21,13 +21,13 @@ namespace SOLRATRA.PM.Domain.Implementation
             using var key = Registry.LocalMachine.OpenSubKey(root);
             if (Personality.Personalities?.Values != null)
             {
-                foreach (Guid p in Personality.Personalities.Values)
+                foreach (Guid personality in Personality.Personalities.Values)
                 {
                     // Each stored value must hold text that parses as a GUID, which becomes that
                     // personality's preferred plan id; a personality with no value is left out.
-                    var value = key.GetValue(p.ToString());
+                    var value = key.GetValue(personality.ToString());
                     if (value != null)
-                        rv.Add(p, new Guid(value.ToString()));
+                        rv.Add(personality, new Guid(value.ToString()));
                 }
             }
 
